@@ -1,0 +1,65 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// An enemy shot: flies straight from its fire point, hurts the player it hits and is gone on its
+/// first contact or at the end of its lifetime. The shooter sets damage from its EnemyControl.
+/// </summary>
+public class EnemyProjectile : MonoBehaviour
+{
+    [Header("Projectile Attributes")]
+    public float damage = 10f;
+    public float speed = 1f;
+    public float lifetime = 5f;
+
+    [Header("Unity Setup")]
+    public Rigidbody2D rb;
+    public GameObject hitEffect;
+
+    private Vector3 impactPosition;
+    private bool alreadyDestroyed;
+
+    private void Start()
+    {
+        // The impulse goes along the fire point's up, which the shooter aims at the player.
+        rb.AddRelativeForce(Vector2.up * speed, ForceMode2D.Impulse);
+
+        //Destroys itself once its lifetime is over.
+        StartCoroutine(StartLifetime());
+    }
+
+    private void OnCollisionEnter2D(Collision2D collision)
+    {
+        impactPosition = collision.contacts[0].point;
+
+        if (collision.collider.CompareTag("Player"))
+        {
+            collision.collider.GetComponentInParent<PlayerController>().TakeDamage(damage);
+            Hit();
+        }
+        // Enemy shots pass through enemies, their shields and other enemy shots, which the
+        // layers keep apart in the game; anything else stops the shot.
+        else if (!collision.collider.CompareTag("Enemy") && !collision.collider.CompareTag("Enemy Shield") && !collision.collider.GetComponent<EnemyProjectile>())
+        {
+            Hit();
+        }
+    }
+
+    public void Hit()
+    {
+        alreadyDestroyed = true;
+        Instantiate(hitEffect, impactPosition, Quaternion.identity);
+        Destroy(gameObject);
+    }
+
+    IEnumerator StartLifetime()
+    {
+        yield return new WaitForSeconds(lifetime);
+
+        if (!alreadyDestroyed)
+        {
+            Instantiate(hitEffect, transform.position, Quaternion.identity);
+            Destroy(gameObject);
+        }
+    }
+}
