@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static Art;
 
 /// <summary>
 /// The enemy and boss prefabs, as the project's prefab assets hold them: each call builds them
@@ -13,7 +14,8 @@ using UnityEngine.UI;
 ///      this layer), and the turret's sight ray hits it.
 ///   21 Pickup: XP orbs, crystals, gold; no enemy or turret ray stops on them.
 ///   23 Enemy Projectile: enemy shots; no enemy or turret ray stops on them.
-///   24 Enemy Shield: the bosses' shields; the boss's own obstacle and sight rays skip it.
+///   24 Enemy Shield: the bosses' shields (triggers); the boss's own obstacle and sight rays skip
+///      it, the lasers and the turret's sight ray stop on it.
 /// Tags: "Enemy" on an enemy's body, "Enemy Shield" on a boss shield.
 /// </summary>
 public static class EnemyPrefabs
@@ -34,8 +36,9 @@ public static class EnemyPrefabs
     }
 
     /// <summary>
-    /// Shooting, Burst, Charge, Laser, Seekshot, Teleport and Floating bosses; each replaces
-    /// itself with the regular enemy of its kind when another boss fight runs.
+    /// Shooting, Burst, Charge, Laser, Seekshot, Teleport and Floating bosses. A boss that starts
+    /// while WaveSpawner.bossFight is set swaps itself for the regular enemy of its kind (the
+    /// Floating boss for a Charge enemy).
     /// </summary>
     public static GameObject[] Bosses()
     {
@@ -105,9 +108,11 @@ public static class EnemyPrefabs
             g.pickupEffect = Effect("Gold Pickup Effect", 0.5f);
             g.amount = 1;
 
+            // The floating "+N xp" that EnemyDrop shows where the enemy died.
             var text = Host.Prefab("XP Text");
-            text.AddComponent<FX>().lifetime = 1f;
-            text.GetComponent<FX>().particleSystemsToStop = new ParticleSystem[0];
+            var fx = text.AddComponent<FX>();
+            fx.lifetime = 1f;
+            fx.particleSystemsToStop = new ParticleSystem[0];
             xpText = text.AddComponent<Text>();
         }
     }
@@ -441,7 +446,7 @@ public static class EnemyPrefabs
         b.bossStates = new[]
         {
             new SeekshotBossState { newSprite = Art.Sprite("Seekshot Boss"), burstFire = false, projectile = kit.seekshot, shootEffect = kit.shootEffect,
-                firePoints = new[] { FirePoint(go, -0.5f, 0.9f, 10f), FirePoint(go, 0.5f, 0.9f, -10f) },
+                firePoints = new[] { FirePoint(go, -0.5f, 0.9f, 0f), FirePoint(go, 0.5f, 0.9f, 0f) },
                 moveForce = 8f, maxVelocity = 2.5f, fireDistance = 7f, patrolDistance = 5f, fireRate = 1f, lookSpeed = 6f },
             new SeekshotBossState { newSprite = Art.Sprite("Seekshot Boss Burst"), burstFire = true, projectile = kit.seekshot, shootEffect = kit.shootEffect,
                 firePoints = new[] { FirePoint(go, 0f, 1f, 0f) }, numberOfRounds = 5, burstRate = 6f,
@@ -546,7 +551,7 @@ public static class EnemyPrefabs
         go.tag = "Enemy";
         go.layer = EnemyLayer;
         var rb = go.AddComponent<Rigidbody2D>();
-        rb.mass = boss ? 5f : 1f;
+        rb.mass = 1f;
         rb.drag = 1f;
         go.AddComponent<CircleCollider2D>().radius = radius;
         Part(go, "Sprite").AddComponent<SpriteRenderer>().sprite = Art.Sprite(name);
@@ -600,7 +605,8 @@ public static class EnemyPrefabs
     }
 
     /// <summary>
-    /// An enemy shot: a body pushed along its up axis that hurts the player it touches.
+    /// An enemy shot: a body pushed along its up axis that hurts the player it touches. Its
+    /// damage stays 10 when the shooter does not set it from its EnemyControl.
     /// </summary>
     static GameObject Shot(string name, float speed, float radius, GameObject hitEffect, float lifetime = 4f)
     {
@@ -635,21 +641,6 @@ public static class EnemyPrefabs
     }
 
     /// <summary>
-    /// A spawned effect: particles that remove themselves after their lifetime.
-    /// </summary>
-    static GameObject Effect(string name, float lifetime, bool cameraShake = false, bool autoDestroy = true)
-    {
-        var go = Host.Prefab(name);
-        var ps = go.AddComponent<ParticleSystem>();
-        var fx = go.AddComponent<FX>();
-        fx.autoDestroy = autoDestroy;
-        fx.lifetime = lifetime;
-        fx.cameraShake = cameraShake;
-        fx.particleSystemsToStop = new[] { ps };
-        return go;
-    }
-
-    /// <summary>
     /// The body's sprite, the first part that Body makes.
     /// </summary>
     static SpriteRenderer SpriteOf(GameObject enemy)
@@ -657,26 +648,8 @@ public static class EnemyPrefabs
         return enemy.transform.GetChild(0).GetComponent<SpriteRenderer>();
     }
 
-    static GameObject Part(GameObject parent, string name, float x = 0f, float y = 0f)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go;
-    }
-
     /// <summary>
-    /// A muzzle; shots leave along its up axis, turned by angle degrees from the body's.
-    /// </summary>
-    static Transform FirePoint(GameObject parent, float x, float y, float angle)
-    {
-        var t = Part(parent, "Fire Point", x, y).transform;
-        t.rotation = Quaternion.Euler(0f, 0f, angle);
-        return t;
-    }
-
-    /// <summary>
-    /// count muzzles evenly round the body, the first turned by start degrees.
+    /// Count muzzles evenly round the body, the first turned by start degrees.
     /// </summary>
     static Transform[] Ring(GameObject parent, int count, float radius, float start)
     {
@@ -696,13 +669,6 @@ public static class EnemyPrefabs
     static Transform RayPos(GameObject parent, float y)
     {
         return Part(parent, "Ray Pos", 0f, y).transform;
-    }
-
-    static AudioSource Sound(GameObject parent, string name, float seconds)
-    {
-        var source = Part(parent, name).AddComponent<AudioSource>();
-        source.clip = Art.Clip(name, seconds);
-        return source;
     }
 
     static TrailRenderer Trail(GameObject parent, string name, float x, float y)

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
+using static Art;
 
 /// <summary>
 /// The "Main Menu" scene, as its scene file holds it.
@@ -30,13 +31,7 @@ static class MainMenuScene
     // Skills per tree: the stage reads offensive and defensive skills 0 to 12.
     const int SkillCount = 13;
 
-    // Layers the menu enemies' rays look through (their own) and their shots' layer.
-    const int EnemyLayer = 14, EnemyProjectileLayer = 23, ShotLayer = 16;
-
     static readonly string[] WeaponNames = { "Blaster", "Twin", "Scatter", "Rapid", "Piercer", "Launcher" };
-    static readonly int[] WeaponDps = { 100, 120, 80, 90, 80, 50 };
-    static readonly string[] AbilityNames = { "Rush", "Pulse", "Slowdown", "Speed", "Vex", "Shield", "Pilfer" };
-    static readonly string[] TowerNames = { "Blaster Tower", "Pulse Tower", "Bouncer Tower" };
 
     public static void Build()
     {
@@ -130,86 +125,6 @@ static class MainMenuScene
     // ---------------------------------------------------------------- carried-over managers
 
     /// <summary>
-    /// The save (DontDestroyOnLoad): its sounds, the weapons' DPS, the ability and tower names, the
-    /// tower prefabs that the stages build at their crates, and the trail lengths. Its values are
-    /// the same as the copy a stage makes to start on its own.
-    /// </summary>
-    static void SaveManagerObject()
-    {
-        var go = new GameObject("Save Manager");
-        var save = go.AddComponent<SaveManager>();
-        save.levelUpSound = Sound(go, "Level Up Sound");
-        save.buttonClickSound = Sound(go, "Button Click Sound", 0.1f);
-        save.equipSound = Sound(go, "Equip Sound", 0.2f);
-        save.equipSound2 = Sound(go, "Equip Sound 2", 0.2f);
-        save.buySound = Sound(go, "Buy Sound");
-        save.skillUnlockSound = Sound(go, "Skill Unlock Sound");
-        save.skillSellSound = Sound(go, "Skill Sell Sound");
-        save.buttonClickSound.mute = true;
-        save.equipSound.mute = true;
-        save.equipSound2.mute = true;
-        save.weaponsDps = WeaponDps;
-        save.abilityNames = AbilityNames;
-        save.towerNames = TowerNames;
-        save.towers = new[] { Tower(0, false, false, 0f), Tower(1, true, true, 0f), Tower(2, false, false, 2f) };
-        save.trailLengths = new[] { "Short", "Medium", "Long", "Very Long" };
-    }
-
-    /// <summary>
-    /// A tower prefab: the crate (TurretBox with its levels) that builds and upgrades its turret.
-    /// </summary>
-    static GameObject Tower(int index, bool isStatic, bool blast, float bounces)
-    {
-        string name = new[] { "Blaster", "Pulse", "Bouncer" }[index];
-        var turretPrefab = Host.Prefab(name + " Turret");
-        var turret = turretPrefab.AddComponent<Turret>();
-        Part(turretPrefab, "Graphics").AddComponent<SpriteRenderer>();
-        turret.isStatic = isStatic;
-        turret.firePoints = new[] { Part(turretPrefab, "Fire Point", 0f, blast ? 0f : 0.5f).transform };
-        turret.shootSound = Sound(turretPrefab, "Turret Shoot Sound", 0.2f);
-        var shotGo = Host.Prefab(name + " Turret Shot");
-        shotGo.layer = ShotLayer;
-        var shot = shotGo.AddComponent<TurretProjectile>();
-        shot.rb = shotGo.AddComponent<Rigidbody2D>();
-        shotGo.AddComponent<CircleCollider2D>().radius = 0.1f;
-        shot.speed = blast ? 0f : 12f;
-        shot.lifetime = 1.5f;
-        shot.blast = blast;
-        shot.blastRadius = blast ? 2.5f : 1f;
-        shot.numberOfBounces = bounces;
-        shot.hitEffect = Effect(name + " Turret Hit Effect", 0.5f);
-        shot.bounceEffect = Effect(name + " Turret Bounce Effect", 0.5f);
-        shot.bigBlastEffect = Effect(name + " Turret Big Blast Effect", 0.5f);
-        shot.bigestBlastEffect = Effect(name + " Turret Biggest Blast Effect", 0.5f);
-        shot.hitEffects = new GameObject[0];
-        shot.bounceEffects = new GameObject[0];
-        turret.projectile = shotGo;
-
-        var crate = Host.Prefab(name + " Tower");
-        Part(crate, "Crate").AddComponent<SpriteRenderer>().sprite = Art.Sprite(name + " Crate");
-        var box = crate.AddComponent<TurretBox>();
-        box.turretPrefab = turretPrefab;
-        box.turretName = name + " Tower";
-        box.levels = new TurretBox.TurretLevels[4];
-        for (int l = 0; l < box.levels.Length; l++)
-        {
-            box.levels[l] = new TurretBox.TurretLevels
-            {
-                cost = 30 + 40 * l,
-                newDamage = (blast ? 15 : 10) + 5 * l,
-                newFireRate = (blast ? 1f : 2f) + 0.5f * l,
-                newLookSpeed = 6 + l,
-                newRange = (blast ? 2.5f : 5f) + 0.5f * l,
-                newSprite = Art.Sprite(name + " Turret Lv" + (l + 1))
-            };
-        }
-        box.selectButton = Ui<Button>(crate, "Select Button");
-        box.buyRange = 2.5f;
-        box.buildEffect = Effect(name + " Build Effect", 1f);
-        return crate;
-    }
-
-    /// <summary>
     /// The fader that fades the menu in and, from stage select, out into a stage with its loading
     /// bar.
     /// </summary>
@@ -241,7 +156,7 @@ static class MainMenuScene
     {
         var hit = Effect("Menu Enemy Shot Hit Effect", 0.5f);
         var shotGo = Host.Prefab("Menu Enemy Shot");
-        shotGo.layer = EnemyProjectileLayer;
+        shotGo.layer = EnemyPrefabs.EnemyProjectileLayer;
         var shotRb = shotGo.AddComponent<Rigidbody2D>();
         shotGo.AddComponent<CircleCollider2D>().radius = 0.1f;
         shotGo.AddComponent<SpriteRenderer>().sprite = Art.Sprite("Menu Enemy Shot");
@@ -275,7 +190,7 @@ static class MainMenuScene
     {
         var go = new GameObject(name);
         go.tag = "Enemy";
-        go.layer = EnemyLayer;
+        go.layer = EnemyPrefabs.EnemyLayer;
         go.transform.position = new Vector3(x, y, 0f);
         go.AddComponent<Rigidbody2D>().drag = 1f;
         go.AddComponent<CircleCollider2D>().radius = 0.4f;
@@ -404,11 +319,11 @@ static class MainMenuScene
         foreach (string name in new[] { "Weapons Button", "Trails Button", "Ships Button", "Abilities Button", "Towers Button" })
             MenuButton(store.mainPanel, name);
 
-        store.weaponButtons = Items(store.weaponPanel, "Weapon", WeaponNames, new[] { 0, 250, 500, 750, 1000, 1500 });
-        store.trailButtons = Items(store.trailPanel, "Trail", Names("Trail", TrailCount), new[] { 0, 100, 200, 400 });
-        store.shipButtons = Items(store.shipPanel, "Ship", Names("Ship", ShipCount), new[] { 0, 500, 1000, 2000 });
-        store.abilityButtons = Items(store.abilityPanel, "Ability", AbilityNames, new[] { 0, 300, 300, 400, 500, 600, 800 });
-        store.towerButtons = Items(store.towerPanel, "Tower", TowerNames, new[] { 0, 500, 1000 });
+        store.weaponButtons = Items(store.normalSprite, store.weaponPanel, "Weapon", WeaponNames, new[] { 0, 250, 500, 750, 1000, 1500 });
+        store.trailButtons = Items(store.normalSprite, store.trailPanel, "Trail", Names("Trail", TrailCount), new[] { 0, 100, 200, 400 });
+        store.shipButtons = Items(store.normalSprite, store.shipPanel, "Ship", Names("Ship", ShipCount), new[] { 0, 500, 1000, 2000 });
+        store.abilityButtons = Items(store.normalSprite, store.abilityPanel, "Ability", AbilityNames, new[] { 0, 300, 300, 400, 500, 600, 800 });
+        store.towerButtons = Items(store.normalSprite, store.towerPanel, "Tower", TowerNames, new[] { 0, 500, 1000 });
         Hint(control.store, "Store Hint");
         return store;
     }
@@ -417,7 +332,7 @@ static class MainMenuScene
     /// The store items of one panel: a button with its image, the particles a purchase plays and
     /// an info button, and the price with its crystal icon.
     /// </summary>
-    static StoreControl.StoreItem[] Items(GameObject panel, string type, string[] names, int[] costs)
+    static StoreControl.StoreItem[] Items(Sprite normal, GameObject panel, string type, string[] names, int[] costs)
     {
         var items = new StoreControl.StoreItem[names.Length];
         for (int i = 0; i < items.Length; i++)
@@ -425,6 +340,7 @@ static class MainMenuScene
             var go = Part(panel, type + " Item " + i);
             items[i] = new StoreControl.StoreItem { cost = costs[i] };
             items[i].buttonImage = go.AddComponent<Image>();
+            items[i].buttonImage.sprite = normal;
             items[i].button = go.AddComponent<Button>();
             go.AddComponent<ParticleSystem>();
             items[i].price = Label(go, "Price", "");
@@ -648,19 +564,6 @@ static class MainMenuScene
 
     // ---------------------------------------------------------------- small shapes
 
-    static GameObject Part(GameObject parent, string name, float x = 0f, float y = 0f)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go;
-    }
-
-    static T Ui<T>(GameObject parent, string name) where T : Component
-    {
-        return Part(parent, name).AddComponent<T>();
-    }
-
     static Text Label(GameObject parent, string name, string text)
     {
         var label = Ui<Text>(parent, name);
@@ -705,28 +608,6 @@ static class MainMenuScene
         hint.hintHolder = Part(hint.gameObject, "Hint Holder");
     }
 
-    static void Wall(string name, float x, float y, float w, float h)
-    {
-        var go = new GameObject(name);
-        go.transform.position = new Vector3(x, y, 0f);
-        go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-    }
-
-    static AudioSource Sound(GameObject parent, string name, float seconds = 0.5f)
-    {
-        var source = Part(parent, name).AddComponent<AudioSource>();
-        source.clip = Art.Clip(name, seconds);
-        return source;
-    }
-
-    static Sprite[] Sprites(string name, int count)
-    {
-        var sprites = new Sprite[count];
-        for (int i = 0; i < count; i++)
-            sprites[i] = Art.Sprite(name + " " + i);
-        return sprites;
-    }
-
     static string[] Names(string name, int count)
     {
         var names = new string[count];
@@ -735,20 +616,4 @@ static class MainMenuScene
         return names;
     }
 
-    static AudioMixerGroup Group(AudioMixer mixer, string name)
-    {
-        return new AudioMixerGroup { name = name, audioMixer = mixer };
-    }
-
-    /// <summary>
-    /// An effect prefab that removes itself after its lifetime.
-    /// </summary>
-    static GameObject Effect(string name, float lifetime)
-    {
-        var go = Host.Prefab(name);
-        var fx = go.AddComponent<FX>();
-        fx.lifetime = lifetime;
-        fx.particleSystemsToStop = new[] { go.AddComponent<ParticleSystem>() };
-        return go;
-    }
 }

@@ -13,6 +13,12 @@ public class EnemyShield : MonoBehaviour
     [Header("Unity Setup")]
     public GameObject breakEffect;
 
+    private void Update()
+    {
+        // The shield animation switches the shield's collider with the SHIELDED bool.
+        GetComponent<Collider2D>().enabled = GetComponent<Animator>().GetBool("SHIELDED");
+    }
+
     public void TakeDamage(float damage)
     {
         health -= damage;

@@ -171,11 +171,11 @@ public class GameManager : MonoBehaviour {
 
 			print("GameManager,ToggleQuality22");
 
-			isFullRes = true;
-			Screen.SetResolution(fullScreenWidth, fullScreenHeight, true, 60);
+			isFullRes = false;
+			Screen.SetResolution(newScreenWidth, newScreenHeight, true, 60);
 
 			FixedJoystick[] joysticks = FindObjectsOfType<FixedJoystick>();
-			SaveManager.Instance.state.highQuality = true;
+			SaveManager.Instance.state.highQuality = false;
 			SaveManager.Instance.Save("save");
 
 			for(int i = 0; i < joysticks.Length; i++) {

@@ -53,9 +53,7 @@ public class MusicManager : MonoBehaviour
         
         else
         {
-            // randomIndex is a position in availableSongs but is used as a track number; this
-            // lines up only while the list is full.
-            int randomIndex = UnityEngine.Random.Range(0, availableSongs.Count);
+            int randomIndex = availableSongs[UnityEngine.Random.Range(0, availableSongs.Count)];
 
             if(availableSongs.Count == tracks.Length)
             {

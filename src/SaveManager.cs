@@ -82,6 +82,7 @@ public class SaveManager : MonoBehaviour //the following script is used to save 
                     break;
                 }
             }
+            Instance.Save("save");
         }
     }
 

@@ -196,6 +196,7 @@ public class WaveSpawner : MonoBehaviour
 
         playerHud.WaveComplete();
 
+        bossFight = false;
         state = SpawnState.COUNTING;
         waveCountdown = timeBetweenWaves;
 

@@ -35,6 +35,9 @@ namespace UnityEngine
         // A part of a prefab (made with Host.Prefab): it gets no lifecycle and is never found.
         internal bool isPrefab => transform.root.gameObject.prefabRoot;
 
+        // Active in a loaded scene: what gets the lifecycle and is found.
+        internal bool activeInScene => activeInHierarchy && !isPrefab;
+
         public void SetActive(bool value)
         {
             Host.SetActive(this, value);

@@ -104,14 +104,7 @@ namespace UnityEngine
                 }
             }
 
-            foreach ((Object target, double time) in destroys.ToArray())
-            {
-                if (time <= Time.timeValue + 1e-6)
-                {
-                    destroys.Remove((target, time));
-                    DestroyNow(target);
-                }
-            }
+            RunDestroys();
             if (pendingLoad >= 0)
             {
                 int index = pendingLoad;
@@ -266,6 +259,8 @@ namespace UnityEngine
                 loading = false;
             }
             Flush();
+            // What the new scene's Awakes destroyed (a second singleton) is gone before any Start.
+            RunDestroys();
         }
 
         // ---- objects ----
@@ -289,7 +284,7 @@ namespace UnityEngine
                 List<Object> list = new List<Object>();
                 foreach (GameObject go in objects)
                 {
-                    if (go.destroyed || !go.activeInHierarchy || go.isPrefab)
+                    if (go.destroyed || !go.activeInScene)
                     {
                         continue;
                     }
@@ -329,7 +324,7 @@ namespace UnityEngine
                 b.fixedUpdate = Message<Action>(b, "FixedUpdate");
                 b.lateUpdate = Message<Action>(b, "LateUpdate");
                 behaviours.Add(b);
-                if (!go.isPrefab && go.activeInHierarchy)
+                if (go.activeInScene)
                 {
                     if (deferDepth > 0)
                     {
@@ -347,7 +342,7 @@ namespace UnityEngine
         // Awake (once), then OnEnable if the script is enabled on an active object.
         static void Wake(MonoBehaviour b)
         {
-            if (b.destroyed || b.go.isPrefab || !b.go.activeInHierarchy)
+            if (b.destroyed || !b.go.activeInScene)
             {
                 return;
             }
@@ -356,7 +351,7 @@ namespace UnityEngine
                 b.awoken = true;
                 Send(b, "Awake");
             }
-            if (b.isEnabled && !b.live && !b.destroyed && b.go.activeInHierarchy)
+            if (b.isEnabled && !b.live && !b.destroyed && b.go.activeInScene)
             {
                 b.live = true;
                 Send(b, "OnEnable");
@@ -401,7 +396,7 @@ namespace UnityEngine
             {
                 return;
             }
-            bool was = go.activeInHierarchy;
+            bool was = go.activeInScene;
             go.active = value;
             version++;
             ActiveChanged(go, was);
@@ -415,8 +410,8 @@ namespace UnityEngine
 
         static void ActiveChanged(GameObject go, bool was)
         {
-            bool now = go.activeInHierarchy;
-            if (was == now || go.isPrefab)
+            bool now = go.activeInScene;
+            if (was == now)
             {
                 return;
             }
@@ -458,7 +453,7 @@ namespace UnityEngine
         {
             if (behaviour is MonoBehaviour b && b.awoken && !b.destroyed)
             {
-                if (b.isEnabled && !b.live && b.go.activeInHierarchy)
+                if (b.isEnabled && !b.live && b.go.activeInScene)
                 {
                     b.live = true;
                     Send(b, "OnEnable");
@@ -479,6 +474,18 @@ namespace UnityEngine
             }
         }
 
+        static void RunDestroys()
+        {
+            foreach ((Object target, double time) in destroys.ToArray())
+            {
+                if (time <= Time.timeValue + 1e-6)
+                {
+                    destroys.Remove((target, time));
+                    DestroyNow(target);
+                }
+            }
+        }
+
         static void DestroyNow(Object target)
         {
             if (target == null)
@@ -488,7 +495,7 @@ namespace UnityEngine
             if (target is GameObject go)
             {
                 List<MonoBehaviour> list = new List<MonoBehaviour>();
-                if (go.activeInHierarchy && !go.isPrefab)
+                if (go.activeInScene)
                 {
                     Scripts(go, list);
                     Deactivate(list);
@@ -799,9 +806,9 @@ namespace UnityEngine
             {
                 return m.Invoke(target, args);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Debug.LogException(e.InnerException ?? e);
+                Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
                 return null;
             }
         }
@@ -839,7 +846,7 @@ namespace UnityEngine
             {
                 throw new NullReferenceException("routine is null");
             }
-            if (b.destroyed || b.go.isPrefab || !b.go.activeInHierarchy)
+            if (b.destroyed || !b.go.activeInScene)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + b.name + "' is inactive!");
                 return null;

@@ -58,6 +58,7 @@ namespace UnityEngine
         static readonly bool[,] ignoredLayers = new bool[32, 32];
         static HashSet<Pair> touching = new HashSet<Pair>();
         static HashSet<Pair> nowTouching = new HashSet<Pair>();
+        static readonly List<(int i, int j)> newTriggers = new List<(int, int)>();
         static readonly List<Collider2D> live = new List<Collider2D>();
         static Shape[] shapes = new Shape[256];
         static Rigidbody2D[] bodies = new Rigidbody2D[256];
@@ -113,6 +114,11 @@ namespace UnityEngine
                         continue;
                     }
                     Pair pair = new Pair(a, b);
+                    if (!touching.Contains(pair) && (a.isTrigger || b.isTrigger))
+                    {
+                        newTriggers.Add((i, j));
+                        continue;
+                    }
                     nowTouching.Add(pair);
                     if (!touching.Contains(pair))
                     {
@@ -120,6 +126,19 @@ namespace UnityEngine
                     }
                 }
             }
+            // New trigger contacts come after the solid ones, so that a trigger within a solid
+            // collider of its own object does not reach what that collider touches: the solver would
+            // keep them apart (a shot's inner trigger and the enemy its body hits).
+            foreach ((int i, int j) in newTriggers)
+            {
+                Collider2D a = live[i], b = live[j];
+                if (Counts(a) && Counts(b) && !Enclosed(a, b) && !Enclosed(b, a))
+                {
+                    nowTouching.Add(new Pair(a, b));
+                    Enter(a, bodies[i], ref shapes[i], b, bodies[j], ref shapes[j]);
+                }
+            }
+            newTriggers.Clear();
             HashSet<Pair> previous = touching;
             touching = nowTouching;
             nowTouching = previous;
@@ -169,6 +188,21 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
+        }
+
+        static bool Enclosed(Collider2D trigger, Collider2D other)
+        {
+            Shape t = trigger.GetShape();
+            foreach (Collider2D solid in trigger.GetComponents<Collider2D>())
+            {
+                Shape s = solid.GetShape();
+                if (trigger.isTrigger && !solid.isTrigger && !other.isTrigger && !s.box && !t.box && nowTouching.Contains(new Pair(solid, other))
+                    && MathF.Sqrt((s.x - t.x) * (s.x - t.x) + (s.y - t.y) * (s.y - t.y)) + t.r <= s.r)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         static bool Counts(Collider2D c)

@@ -107,7 +107,7 @@ namespace UnityEngine
                     return;
                 }
             }
-            bool wasActive = gameObject.activeInHierarchy;
+            bool wasActive = gameObject.activeInScene;
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
