@@ -28,7 +28,7 @@ public static class Art
     /// <summary>
     /// The SaveManager as the menu holds it: its sounds, weapon DPS, names and tower prefabs.
     /// </summary>
-    public static void SaveManagerObject()
+    public static SaveManager SaveManagerObject()
     {
         var go = new GameObject("Save Manager");
         var save = go.AddComponent<SaveManager>();
@@ -47,6 +47,7 @@ public static class Art
         save.towerNames = TowerNames;
         save.towers = new[] { Tower(0, false, false, 0f), Tower(1, true, true, 0f), Tower(2, false, false, 2f) };
         save.trailLengths = new[] { "Short", "Medium", "Long", "Very Long" };
+        return save;
     }
 
     /// <summary>

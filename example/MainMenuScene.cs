@@ -39,7 +39,7 @@ static class MainMenuScene
         var sfx = Group(mixer, "SFX");
         var music = Group(mixer, "Music");
 
-        SaveManagerObject();
+        var save = SaveManagerObject();
         new GameObject("Game Manager").AddComponent<GameManager>();
 
         var musicManager = new GameObject("Music Manager").AddComponent<MusicManager>();
@@ -117,7 +117,7 @@ static class MainMenuScene
         control.storeControl = Store(control, raycastBlocker);
 
         control.shipSetup = Canvas("Ship Setup", false);
-        ShipSetupCanvas(control.shipSetup);
+        ShipSetupCanvas(control.shipSetup, save.towers);
 
         InfoCanvas();
     }
@@ -234,6 +234,9 @@ static class MainMenuScene
         fps.circle = fps.transform.Find("Circle");
         fps.on = fps.transform.Find("On");
         fps.off = fps.transform.Find("Off");
+        // Drawn off, as power saving starts off: FpsToggle redraws it at start only when it is on.
+        fps.fps.text = "节能 关";
+        fps.circle.localPosition = fps.off.localPosition;
         return go;
     }
 
@@ -356,7 +359,7 @@ static class MainMenuScene
     /// Ship setup: ship and trail buttons, the upgrade, ability and tower menus, the two skill
     /// trees with their arrows, and the loadout with its three weapon slots.
     /// </summary>
-    static void ShipSetupCanvas(GameObject go)
+    static void ShipSetupCanvas(GameObject go, GameObject[] towers)
     {
         var setup = go.AddComponent<ShipSetup>();
         setup.healthIncrease = 5f;
@@ -399,8 +402,15 @@ static class MainMenuScene
             abilityButtons.abilityButtons[i] = MenuButton(setup.abilityMenu, "Ability Button " + i).gameObject;
             Info(abilityButtons.abilityButtons[i], "Ability", AbilityNames[i]);
         }
+        // A tower button shows its tower's levels in the tower info panel.
+        var towerInfo = TowerInfo(setup.towerMenu);
         for (int i = 0; i < TowerCount; i++)
-            Info(MenuButton(setup.towerMenu, "Tower Button " + i).gameObject, "Tower", TowerNames[i]);
+        {
+            var button = MenuButton(setup.towerMenu, "Tower Button " + i);
+            Info(button.gameObject, "Tower", TowerNames[i]);
+            var tower = TowerLevels(TowerNames[i], towers[i].GetComponent<TurretBox>().levels);
+            button.onClick.AddListener(() => towerInfo.SelectTower(tower));
+        }
 
         var trees = Part(go, "Skill Trees");
         setup.skillButtons = new SkillButton[2 * SkillCount];
@@ -432,6 +442,45 @@ static class MainMenuScene
             panel.weaponItems[i] = weapon;
         }
         Hint(go, "Ship Setup Hint");
+    }
+
+    /// <summary>
+    /// The panel that pages through a tower's levels: picture, price, DPS, fire rate and range.
+    /// </summary>
+    static SelectedTowerInfo TowerInfo(GameObject parent)
+    {
+        var go = Part(parent, "Selected Tower Info");
+        go.AddComponent<Animator>();
+        var info = go.AddComponent<SelectedTowerInfo>();
+        info.turretImage = Ui<Image>(go, "Turret Image");
+        info.towerName = Label(go, "Tower Name", "");
+        info.cost = Label(go, "Cost", "");
+        info.dps = Label(go, "DPS", "");
+        info.fireRate = Label(go, "Fire Rate", "");
+        info.range = Label(go, "Range", "");
+        info.level = Label(go, "Level", "");
+        info.levelChangeSound = Sound(go, "Level Change Sound");
+        MenuButton(go, "Next Level Button");
+        MenuButton(go, "Previous Level Button");
+        return info;
+    }
+
+    /// <summary>
+    /// A tower's levels as its info panel lists them, taken from the crate's levels.
+    /// </summary>
+    static SelectedTower TowerLevels(string name, TurretBox.TurretLevels[] levels)
+    {
+        int n = levels.Length;
+        var tower = new SelectedTower { towerName = name, levelImages = new Sprite[n], levelCosts = new int[n], levelDps = new int[n], levelFireRates = new int[n], levelRange = new float[n] };
+        for (int l = 0; l < n; l++)
+        {
+            tower.levelImages[l] = levels[l].newSprite;
+            tower.levelCosts[l] = levels[l].cost;
+            tower.levelDps[l] = Mathf.RoundToInt(levels[l].newDamage * levels[l].newFireRate);
+            tower.levelFireRates[l] = Mathf.RoundToInt(levels[l].newFireRate);
+            tower.levelRange[l] = levels[l].newRange;
+        }
+        return tower;
     }
 
     static GameObject SubMenu(GameObject parent, string name, bool active)

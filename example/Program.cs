@@ -61,13 +61,20 @@ public static class Program
         var player = Object.FindObjectOfType<PlayerController>();
         var hud = Object.FindObjectOfType<PlayerHud>();
         var turrets = Object.FindObjectOfType<TurretManager>();
+        var spawner = Object.FindObjectOfType<WaveSpawner>();
+        var over = Object.FindObjectOfType<GameOverMenu>();
         Input.touchCount = 2;
-        int frame = 0;
+        int frame = 0, wave = -1;
         Host.RunUntil(() =>
         {
             if (player == null)
                 return true;
             frame++;
+            if (spawner.nextWave != wave)
+            {
+                wave = spawner.nextWave;
+                Debug.Log("Program: wave " + (wave + 1) + ", health " + Mathf.RoundToInt(player.health) + ", kills " + over.enemiesKilled + ", XP earned " + SaveManager.Instance.state.xpEarned);
+            }
             Vector2 position = player.transform.position;
             GameObject nearest = null;
             foreach (var enemy in GameObject.FindGameObjectsWithTag("Enemy"))
@@ -95,8 +102,7 @@ public static class Program
             return false;
         }, 40f);
 
-        var over = Object.FindObjectOfType<GameOverMenu>();
-        Debug.Log("Program: " + (player == null ? "the ship is down" : "time is up") + " at wave " + (Object.FindObjectOfType<WaveSpawner>().nextWave + 1) + " with " + over.enemiesKilled + " kills");
+        Debug.Log("Program: " + (player == null ? "the ship is down" : "time is up") + " at wave " + (spawner.nextWave + 1) + " with " + over.enemiesKilled + " kills");
 
         // Out of time: quit through the pause menu, which ends the run as a death does.
         if (player != null)

@@ -191,7 +191,7 @@ static class StageScene
         abilities.abilityShield = Part(player, "Ability Shield");
         abilities.abilityShield.layer = ShipPartLayer;
         abilities.abilityShieldA = abilities.abilityShield.AddComponent<Animator>();
-        abilities.slowdownFactor = 0.5f;
+        abilities.slowdownFactor = 0.25f;
 
         // Waves: every enemy type and boss, in levels that controlled waves open up.
         var enemies = EnemyPrefabs.Enemies();

@@ -144,6 +144,7 @@ public class MenuJobsTests : SceneTest
         Assert.Equal((false, true, "Fixed Joysticks", 1), (options.controlModes[0].activeSelf, options.controlModes[1].activeSelf, options.controlModeName.text, Save.controlMode));
 
         var fps = Find<FpsToggle>();
+        Assert.Equal(("节能 关", fps.off.position), (fps.fps.text, fps.circle.position));
         fps.ToggleFramerate();
         Assert.Equal((false, 30, "节能 开"), (Save.highFps, Application.targetFrameRate, fps.fps.text));
 
@@ -193,7 +194,7 @@ public class MenuJobsTests : SceneTest
         var store = Find<StoreControl>();
         store.ToWeaponPanel();
         Host.Seconds(0.2f);
-        Assert.Equal((true, false), (store.weaponButtons[1].button.interactable, store.weaponButtons[2].button.interactable));
+        Assert.Equal((true, false, "500"), (store.weaponButtons[1].button.interactable, store.weaponButtons[2].button.interactable, store.weaponButtons[2].price.text));
 
         store.OnWeaponSelect(1);
         Assert.Contains("250", store.buyText.text);
@@ -242,6 +243,8 @@ public class MenuJobsTests : SceneTest
         setup.ChooseTower(2);
         setup.TowerMenuToggle();
         var panel = Find<SelectedWeaponsPanel>();
+        var abilityButtons = Find<AbilityButtonManager>().abilityButtons;
+        Assert.Equal((true, false), (abilityButtons[1].activeSelf, abilityButtons[2].activeSelf));
         Assert.Equal((1, 2, "Pulse", "Bouncer Tower"), (Save.equipedAbilityIndex, Save.equipedTowerIndex, panel.abilityText.text, panel.towerText.text));
     }
 
@@ -344,5 +347,8 @@ public class MenuJobsTests : SceneTest
         Assert.Equal(new Color(1f, 0f, 0f, 0.5f), Find<RegularButtonSCC>().buttonShadow.effectColor);
         var current = Find<MainMenuCurrentShip>();
         Assert.Equal(current.ships[2], current.ship.sprite);
+        Find<ShipSetup>().CycleShip();
+        Host.Seconds(0.1f);
+        Assert.Equal(current.ships[0], current.ship.sprite);
     }
 }

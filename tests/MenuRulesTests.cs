@@ -303,7 +303,7 @@ public class MenuRulesTests : SceneTest
         Load("Main Menu");
         var panel = Find<SelectedWeaponsPanel>();
         var twin = panel.weaponItems[1];
-        var drag = twin.GetComponent<UnityEngine.EventSystems.IBeginDragHandler>() as DragHandler;
+        var drag = twin.GetComponent<DragHandler>();
         var start = twin.transform.position;
         var data = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(300f, 200f) };
         drag.OnBeginDrag(data);
