@@ -36,24 +36,9 @@ namespace UnityEngine
             return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         }
 
-        public void SetInteger(string name, int value)
-        {
-            parameters[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        }
-
         public void SetTrigger(string name)
         {
             parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters.Remove(name);
         }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         double playingUntil = double.NegativeInfinity;
 
         public AudioClip clip { get; set; }
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool mute { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;

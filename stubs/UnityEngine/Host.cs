@@ -440,7 +440,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in list)
             {
-                StopCoroutines(b, null);
+                StopCoroutines(b);
                 if (b.live)
                 {
                     b.live = false;
@@ -545,7 +545,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour b)
                 {
                     behaviours.Remove(b);
-                    StopCoroutines(b, null);
+                    StopCoroutines(b);
                     CancelInvoke(b, null);
                 }
             }
@@ -976,11 +976,11 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void StopCoroutines(MonoBehaviour b, IEnumerator routine)
+        static void StopCoroutines(MonoBehaviour b)
         {
             foreach (Coroutine c in coroutines)
             {
-                if (c.owner == b && (routine == null || c.routine == routine))
+                if (c.owner == b)
                 {
                     c.done = true;
                 }
@@ -1009,11 +1009,6 @@ namespace UnityEngine
                 }
             }
             invokes.RemoveAll(i => i.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour b, string method)
-        {
-            return invokes.Exists(i => !i.cancelled && i.owner == b && (method == null || i.method == method));
         }
 
         // Each due call runs once a frame at most; a repeating one is then due again repeatRate later.

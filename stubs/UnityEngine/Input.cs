@@ -14,11 +14,6 @@ namespace UnityEngine
             return down.Contains(key);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return down.Contains(key);
-        }
-
         internal static void BeginFrame(HashSet<KeyCode> pressed)
         {
             down.Clear();

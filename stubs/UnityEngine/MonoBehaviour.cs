@@ -18,24 +18,6 @@ namespace UnityEngine
             return Host.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Host.StopCoroutines(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this, null);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Host.Invoke(this, methodName, time, -1f);
@@ -54,16 +36,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Host.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Host.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Host.IsInvoking(this, methodName);
         }
 
         public static void print(object message)

@@ -29,11 +29,6 @@ namespace UnityEngine
 
         static string FilePath => Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") is string path && path != "" ? path : "playerprefs.txt";
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-
         public static float GetFloat(string key, float defaultValue = 0f)
         {
             return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
@@ -42,11 +37,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
         {
             return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
         }
 
         public static void SetFloat(string key, float value)
@@ -80,7 +70,7 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+                string type = pair.Value is float ? "f" : "s";
                 string value = pair.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 text.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
             }
@@ -101,11 +91,7 @@ namespace UnityEngine
                     continue;
                 }
                 string key = Unescape(parts[1]), value = Unescape(parts[2]);
-                if (parts[0] == "i")
-                {
-                    values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                }
-                else if (parts[0] == "f")
+                if (parts[0] == "f")
                 {
                     values[key] = float.Parse(value, CultureInfo.InvariantCulture);
                 }

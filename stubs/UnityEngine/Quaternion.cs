@@ -38,36 +38,6 @@ namespace UnityEngine
             return Euler(euler.x, euler.y, euler.z);
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float m02 = 2f * (x * z + w * y), m12 = 2f * (y * z - w * x), m22 = 1f - 2f * (x * x + y * y);
-                float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
-                float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                float ax = MathF.Asin(Math.Clamp(-m12, -1f, 1f));
-                float ay, az;
-                if (MathF.Abs(m12) < 0.99999f)
-                {
-                    ay = MathF.Atan2(m02, m22);
-                    az = MathF.Atan2(m10, m11);
-                }
-                else
-                {
-                    ay = MathF.Atan2(-m20, m00);
-                    az = 0f;
-                }
-                return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
-            }
-            set => this = Euler(value);
-        }
-
-        static float Degrees(float radians)
-        {
-            float d = radians * Mathf.Rad2Deg % 360f;
-            return d < 0f ? d + 360f : d;
-        }
-
         // The turn from one direction to another; two directions in the x-y plane turn about z.
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
@@ -113,24 +83,6 @@ namespace UnityEngine
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             }
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f)
-            {
-                return Lerp(a, b, t);
-            }
-            float theta = MathF.Acos(dot);
-            float sa = MathF.Sin((1f - t) * theta) / MathF.Sin(theta), sb = MathF.Sin(t * theta) / MathF.Sin(theta);
-            return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb);
         }
 
         static Quaternion Normalize(Quaternion q)

@@ -13,15 +13,6 @@ namespace UnityEngine
         /// <summary>0 to 1, both included.</summary>
         public static float value => (float)(generator.Next(0, 16777217) / 16777216.0);
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = value * 2f * Mathf.PI, r = Mathf.Pow(value, 0.5f);
-                return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
-            }
-        }
-
         /// <summary>The upper bound is excluded.</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {

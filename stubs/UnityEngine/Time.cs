@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDeltaTime;
         public static float unscaledDeltaTime => Host.FrameTime;
         public static float time => (float)(inFixedStep ? fixedTimeValue : timeValue);
-        public static float unscaledTime => (float)unscaledTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }

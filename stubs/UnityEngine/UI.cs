@@ -146,16 +146,6 @@ namespace UnityEngine.Events
             listeners += call;
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners -= call;
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners = null;
-        }
-
         public void Invoke()
         {
             listeners?.Invoke();
@@ -169,16 +159,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners += call;
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners -= call;
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners = null;
         }
 
         public void Invoke(T0 arg0)
