@@ -11,6 +11,9 @@ public static class Art
     // Player and turret shots' layer (no sight ray stops on it).
     public const int ShotLayer = 16;
 
+    // The store's item counts; the save's equipped indexes and owned bits run over them.
+    public const int WeaponCount = 6, ShipCount = 4, TrailCount = 4, AbilityCount = 7;
+
     public static readonly int[] WeaponDps = { 100, 120, 80, 90, 80, 50 };
     public static readonly string[] AbilityNames = { "Rush", "Pulse", "Slowdown", "Speed", "Vex", "Shield", "Pilfer" };
     public static readonly string[] TowerNames = { "Blaster Tower", "Pulse Tower", "Bouncer Tower" };

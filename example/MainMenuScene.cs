@@ -25,8 +25,7 @@ public static partial class Scenes
 /// </summary>
 static class MainMenuScene
 {
-    // The store's item counts; the save's equipped indexes and owned bits run over them.
-    const int WeaponCount = 6, ShipCount = 4, TrailCount = 4, AbilityCount = 7, TowerCount = 3;
+    const int TowerCount = 3;
 
     // Skills per tree: the stage reads offensive and defensive skills 0 to 12.
     const int SkillCount = 13;

@@ -38,9 +38,6 @@ static class StageScene
     const int ShipPartLayer = 15;
     const int PlanetLayer = 17;
 
-    // The store's item counts; the save's equipped indexes run over them.
-    const int WeaponCount = 6, ShipCount = 4, TrailCount = 4, AbilityCount = 7;
-
     public static void Build(int stageNumber, bool tutorial)
     {
         var mixer = new AudioMixer();

@@ -35,6 +35,12 @@ public abstract class SceneTest
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    protected static float Volume(UnityEngine.Audio.AudioMixer mixer, string name)
+    {
+        mixer.GetFloat(name, out float value);
+        return value;
+    }
+
     protected static SaveState Save
     {
         get { return SaveManager.Instance.state; }

@@ -231,12 +231,6 @@ public class StageJobs2Tests : SceneTest
         Assert.Equal(crystals + 50, Save.crystals);
     }
 
-    static float Volume(UnityEngine.Audio.AudioMixer mixer, string name)
-    {
-        mixer.GetFloat(name, out float value);
-        return value;
-    }
-
     /// <summary>
     /// Holds the fire stick toward a point, as a thumb does: never exactly along an axis.
     /// </summary>

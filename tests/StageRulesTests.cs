@@ -353,12 +353,6 @@ public class StageRulesTests : SceneTest
         return Find<GameOverMenu>();
     }
 
-    static float Volume(UnityEngine.Audio.AudioMixer mixer, string name)
-    {
-        mixer.GetFloat(name, out float value);
-        return value;
-    }
-
     /// <summary>
     /// The ability parts seen in the stage, by name.
     /// </summary>
