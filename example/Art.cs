@@ -10,6 +10,8 @@ public static class Art
 {
     // Player and turret shots' layer (no sight ray stops on it).
     public const int ShotLayer = 16;
+    // The ship's drones and shields (no sight ray stops on them).
+    public const int ShipPartLayer = 15;
 
     // The store's item counts; the save's equipped indexes and owned bits run over them.
     public const int WeaponCount = 6, ShipCount = 4, TrailCount = 4, AbilityCount = 7;

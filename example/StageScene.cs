@@ -35,19 +35,11 @@ public static partial class Scenes
 /// </summary>
 static class StageScene
 {
-    const int ShipPartLayer = 15;
     const int PlanetLayer = 17;
 
     public static void Build(int stageNumber, bool tutorial)
     {
         var mixer = new AudioMixer();
-
-        // The project's layer collision matrix, as far as these layers go: player and turret shots
-        // touch neither the ship, its parts, each other, pickups nor enemy shots; the ship's
-        // parts do not touch the ship.
-        foreach (int layer in new[] { EnemyPrefabs.PlayerLayer, ShipPartLayer, ShotLayer, EnemyPrefabs.PickupLayer, EnemyPrefabs.EnemyProjectileLayer })
-            Physics2D.IgnoreLayerCollision(ShotLayer, layer);
-        Physics2D.IgnoreLayerCollision(ShipPartLayer, EnemyPrefabs.PlayerLayer);
 
         // Objects that the menu carries over (DontDestroyOnLoad); these copies let a stage start
         // on its own and destroy themselves when the menu's are already there.

@@ -37,9 +37,9 @@ public class EnemyProjectile : MonoBehaviour
             collision.collider.GetComponentInParent<PlayerController>().TakeDamage(damage);
             Hit();
         }
-        // Enemy shots pass through enemies, their shields and other enemy shots, which the
-        // layers keep apart in the game; anything else stops the shot.
-        else if (!collision.collider.CompareTag("Enemy") && !collision.collider.CompareTag("Enemy Shield") && !collision.collider.GetComponent<EnemyProjectile>())
+        // Enemies, their shields and other enemy shots are kept apart by the layers; anything else
+        // stops the shot.
+        else
         {
             Hit();
         }
