@@ -36,6 +36,12 @@ public class SelectedWeaponsPanel : MonoBehaviour
             weaponItems[i].gameObject.SetActive(SaveManager.Instance.IsWeaponOwned(weaponItems[i].weaponIndex));
         }
 
+        // The stage starts on the first weapon, so an emptied first slot takes the next slotted item.
+        if (!firstWeaponSlot.item && (secondWeaponSlot.item || thirdWeaponSlot.item))
+        {
+            (secondWeaponSlot.item ? secondWeaponSlot.item : thirdWeaponSlot.item).transform.SetParent(firstWeaponSlot.transform);
+        }
+
         int firstIndex = SlotWeaponIndex(firstWeaponSlot);
         int secondIndex = SlotWeaponIndex(secondWeaponSlot);
         int thirdIndex = SlotWeaponIndex(thirdWeaponSlot);

@@ -297,6 +297,29 @@ public class MenuRulesTests : SceneTest
     }
 
     [Fact]
+    public void EmptyingTheFirstSlotMovesTheNextWeaponUpAndTheStageStartsWithIt()
+    {
+        Load("Main Menu");
+        Find<MainMenuControl>().ShipSetup();
+        var panel = Find<SelectedWeaponsPanel>();
+        MenuJobsTests.Drag(panel.firstWeaponSlot.item, panel.secondWeaponSlot);
+        Assert.Equal((panel.weaponItems[0].gameObject, null), (panel.firstWeaponSlot.item, panel.secondWeaponSlot.item));
+        Assert.Equal((0, 999, 999), (Save.equipedWeaponFirstIndex, Save.equipedWeaponSecondIndex, Save.equipedWeaponThirdIndex));
+
+        Find<MainMenuControl>().BTPMFromShipSetup();
+        var log = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(log);
+        MenuJobsTests.EnterStage("Stage 1");
+        Input.touchCount = 1;
+        Find<PlayerController>().fireStick.SetTouch(Vector2.up);
+        Host.Seconds(0.5f);
+        System.Console.SetOut(console);
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.Contains(Object.FindObjectsOfType<PlayerProjectile>(), p => p.name == "Blaster Shot(Clone)");
+    }
+
+    [Fact]
     public void AWeaponDroppedOutsideTheSlotsGoesBack()
     {
         Saved(s => s.weaponOwned = 0b11);
