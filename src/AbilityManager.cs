@@ -74,6 +74,7 @@ public class AbilityManager : MonoBehaviour
 			// Exact equality works because the clamp pins the value to 1.
 			if (Time.timeScale == 1f)
 			{
+				Time.fixedDeltaTime = 0.02f;
 				gameSlowedDown = false;
 				timeAltered = false;
 				masterMixer.SetFloat("MASTERPITCH", 1);

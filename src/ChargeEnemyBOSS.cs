@@ -195,6 +195,7 @@ public class ChargeEnemyBOSS : MonoBehaviour {
         //update floats
         moveForce = bossStates[index].moveForce;
         maxVelocity = bossStates[index].maxVelocity;
+        ogMaxVelocity = maxVelocity;
         maxVelocityWhileCharge = bossStates[index].maxVelocityWhileCharge;
         chargeDistance = bossStates[index].chargeDistance;
         patrolDistance = bossStates[index].patrolDistance;
@@ -370,8 +371,7 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
     IEnumerator ChargeDuration () {
         yield return new WaitForSeconds(chargeDuration);
-        // This resets to the cap stored in Start, not the per-state maxVelocity, so after a charge
-        // it stays at the value from spawn.
+        // Back to the current state's cap, which UpdateState stores.
         maxVelocity = ogMaxVelocity;
     }
 

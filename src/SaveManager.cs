@@ -119,11 +119,11 @@ public class SaveManager : MonoBehaviour //the following script is used to save 
             Instance.state.upgradePoints++;
 
             // The cost is computed from the level before it is incremented. Below 100 it grows 5%
-            // per level (level 10 gives 500 * 1.05^10, about 814); from 100 on it starts near
+            // per level (level 10 gives 500 * 1.05^10, about 814); from 100 on it starts at
             // 65750 and grows 0.1% per level.
             if (Instance.state.level >= 100) //calculate amount of experience needed for next level
             {
-                Instance.state.xpToNextLevel = Mathf.RoundToInt(65750 * Mathf.Pow(1.001f, Instance.state.level));
+                Instance.state.xpToNextLevel = Mathf.RoundToInt(65750 * Mathf.Pow(1.001f, Instance.state.level - 100));
             }
 
             else

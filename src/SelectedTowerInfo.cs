@@ -58,8 +58,7 @@ public class SelectedTowerInfo : MonoBehaviour
 
         // Sets up the text
         turretImage.sprite = selectedTower.levelImages[currentLevel];
-        // This cost suffix differs from the one used in SelectTower and PreviousLevel.
-        cost.text = selectedTower.levelCosts[currentLevel] + " 金币";
+        cost.text = selectedTower.levelCosts[currentLevel] + " gold";
         dps.text = selectedTower.levelDps[currentLevel].ToString();
         fireRate.text = selectedTower.levelFireRates[currentLevel].ToString();
         range.text = selectedTower.levelRange[currentLevel].ToString();

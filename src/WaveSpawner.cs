@@ -582,9 +582,9 @@ public class WaveSpawner : MonoBehaviour
             //Increase spawn rate of light enemies after set waves
             if (nextWave + 1 >= waveToBeginIncreasingEnemytDifficulty)
             {
-                // Recomputes the multiplier each spawn at 0.02 per wave past the start wave,
-                // replacing the value set when the wave began.
-                SaveManager.Instance.state.enemyDifficultyMult = 1 + ((nextWave + 1) - waveToBeginIncreasingEnemytDifficulty) * 0.02f;
+                // Recomputes the multiplier each spawn at difficultyIncreasePerWave per wave past the
+                // start wave, as the regular waves do.
+                SaveManager.Instance.state.enemyDifficultyMult = 1 + ((nextWave + 1) - waveToBeginIncreasingEnemytDifficulty) * difficultyIncreasePerWave;
             }
 
             Transform _sp = spawnPoints[Random.Range(0, spawnPoints.Length)];

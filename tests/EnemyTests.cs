@@ -114,6 +114,17 @@ public class EnemyTests : SceneTest
         Assert.Contains(GameObject.FindGameObjectsWithTag("Enemy"), e => e.name == regular);
     }
 
+    // After a charge the Charge boss's speed cap is its state's again (3), not the component's 5.
+    [Fact]
+    public void ChargeBossReturnsToItsStateCapAfterACharge()
+    {
+        Fight().health = 10000f;
+        var ai = Spawn(EnemyPrefabs.Bosses()[2], 0f, 4f).GetComponent<ChargeEnemyBOSS>();
+        Assert.True(Host.RunUntil(() => ai.maxVelocity == 9f, 5f));
+        Assert.True(Host.RunUntil(() => ai.maxVelocity != 9f, 1f));
+        Assert.Equal(3f, ai.maxVelocity);
+    }
+
     // A shielded boss's shield stops the player's shots; with offensive skill 11 they wear it down
     // and fly on into the boss; once the boss drops its shield (the Burst boss's third state)
     // shots hit the boss.

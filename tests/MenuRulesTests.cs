@@ -33,7 +33,7 @@ public class MenuRulesTests : SceneTest
 
     [Theory]
     [InlineData(10, 814)]
-    [InlineData(100, 72662)]
+    [InlineData(100, 65750)]
     public void EachLevelCostsMoreThanTheLast(int level, int cost)
     {
         Load("Stage 1");

@@ -334,10 +334,10 @@ public class StageJobsTests : SceneTest
         Assert.Equal(y / new Vector2(x, y).magnitude, pc.transform.up.y, 2);
     }
 
-    // Wave 2 spawns its list and opens level 2 at 0.02 difficulty per wave; wave 4 only raises the
-    // level to 3 and the cap to 10, then spawns at random at 0.05 per wave.
+    // Wave 2 spawns its list and opens level 2; wave 4 only raises the level to 3 and the cap to
+    // 10, then spawns at random. Both take 0.05 difficulty per wave, as the regular waves do.
     [Theory]
-    [InlineData(2, "Burst Enemy,Burst Enemy,Charge Enemy,Charge Enemy", 8, 4, 1.02f)]
+    [InlineData(2, "Burst Enemy,Burst Enemy,Charge Enemy,Charge Enemy", 8, 4, 1.05f)]
     [InlineData(4, "", 10, 6, 1.15f)]
     public void ControlledWavesSpawnTheirListOrOnlyRaiseLevelAndCap(int wave, string list, int cap, int pool, float difficulty)
     {

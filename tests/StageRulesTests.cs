@@ -37,6 +37,7 @@ public class StageRulesTests : SceneTest
         Host.Seconds(11.5f); // 10 s of power, then slow motion eases back
         Assert.False(abilities.abilityActive);
         Assert.Equal("", Parts(player, abilities));
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
     }
 
     [Fact]
@@ -134,14 +135,14 @@ public class StageRulesTests : SceneTest
         Load("Main Menu");
         GameObject.Find("Tower Button 1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         var info = Find<SelectedTowerInfo>();
-        var seen = new List<string> { info.towerName.text + " " + info.level.text + " " + info.cost.text.Split(' ')[0] };
+        var seen = new List<string> { info.towerName.text + " " + info.level.text + " " + info.cost.text };
         info.PreviousLevel();
-        seen.Add(info.level.text + " " + info.cost.text.Split(' ')[0]);
+        seen.Add(info.level.text + " " + info.cost.text);
         info.NextLevel();
         seen.Add(info.level.text);
         info.NextLevel();
-        seen.Add(info.level.text + " " + info.cost.text.Split(' ')[0] + " " + info.range.text);
-        Assert.Equal(new[] { "Pulse Tower Lv1 30", "Lv4 150", "Lv1", "Lv2 70 3" }, seen);
+        seen.Add(info.level.text + " " + info.cost.text + " " + info.range.text);
+        Assert.Equal(new[] { "Pulse Tower Lv1 30 gold", "Lv4 150 gold", "Lv1", "Lv2 70 gold 3" }, seen);
     }
 
     // ---------------------------------------------------------------- stage objects
