@@ -29,9 +29,9 @@ public static partial class Scenes
 ///
 /// Layers (see EnemyPrefabs for the enemies' own): 0 Default for walls, blocks and barrels;
 /// 8 Player for the ship's body; 15 for the ship's drones and shields (no sight ray stops on
-/// them); 16 for player and turret shots and the spawn planet's trigger (no ray stops on them);
-/// 17 for the planet's collider that keeps the ship off it between waves (the turrets' sight
-/// skips it).
+/// them); 16 for player and turret shots (no sight ray stops on them); 17 for the planet's
+/// collider that keeps the ship off it between waves (the turrets' sight skips it); 21, the
+/// pickups' layer, for the spawn planet's trigger (no ray stops on it).
 /// </summary>
 static class StageScene
 {
@@ -74,7 +74,7 @@ static class StageScene
         Wall("West Wall", -17f, 0f, 1f, 30f);
         Wall("East Wall", 17f, 0f, 1f, 30f);
         var blocks = new GameObject("Destroyable Blocks");
-        foreach (var p in new[] { new Vector2(-5f, 3f), new Vector2(5f, 3f), new Vector2(-5f, -6f), new Vector2(5f, -6f) })
+        foreach (var p in new[] { new Vector2(-5f, 3f), new Vector2(5f, 3f), new Vector2(-5f, -6f), new Vector2(5f, -6f), new Vector2(-9.5f, 1f) })
             Block(blocks, p);
         var barrels = new GameObject("Explosive Barrels");
         foreach (var p in new[] { new Vector2(-8f, 1f), new Vector2(8f, 1f) })
@@ -84,7 +84,7 @@ static class StageScene
         // comes out, and the collider that keeps the player off it between waves.
         var planet = new GameObject("Spawn Planet");
         planet.transform.position = new Vector3(0f, 10f, 0f);
-        planet.layer = ShotLayer;
+        planet.layer = EnemyPrefabs.PickupLayer;
         var spawner = planet.AddComponent<SpawnerController>();
         var spawnTrigger = planet.AddComponent<CircleCollider2D>();
         spawnTrigger.radius = 3f;
@@ -156,6 +156,7 @@ static class StageScene
         hud.abilityActiveC = new Color(1f, 0.85f, 0.3f, 1f);
         hud.abilityInactiveC = Color.white;
         hud.xpMultiplier = Ui<Text>(hudCanvas, "XP Multiplier");
+        hud.xpMultiplier.text = "x1";
         hud.xpMultiplierAnimator = hud.xpMultiplier.gameObject.AddComponent<Animator>();
         hud.xpMultiplierImages = new[] { Ui<Image>(hud.xpMultiplier.gameObject, "XP Multiplier Frame"), Ui<Image>(hud.xpMultiplier.gameObject, "XP Multiplier Glow") };
         hud.killStreak = Part(hudCanvas, "Kill Streak");

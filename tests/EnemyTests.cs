@@ -114,6 +114,16 @@ public class EnemyTests : SceneTest
         Assert.Contains(GameObject.FindGameObjectsWithTag("Enemy"), e => e.name == regular);
     }
 
+    // Enemies come out inside the spawn planet's trigger; a laser fired from there still reaches
+    // the ship.
+    [Fact]
+    public void LaserFiredFromInsideTheSpawnPlanetReachesTheShip()
+    {
+        Fight().transform.position = new Vector3(0f, 4.5f, 0f);
+        Spawn(EnemyPrefabs.Enemies()[3], 0f, 8f, 180f);
+        Assert.True(Host.RunUntil(() => pc.health < 100f, 3f));
+    }
+
     // After a charge the Charge boss's speed cap is its state's again (3), not the component's 5.
     [Fact]
     public void ChargeBossReturnsToItsStateCapAfterACharge()

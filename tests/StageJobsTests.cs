@@ -212,6 +212,7 @@ public class StageJobsTests : SceneTest
     {
         var pc = Stage();
         var hud = Find<PlayerHud>();
+        Assert.Equal("x1", hud.xpMultiplier.text);
         Host.Seconds(1f);
         Assert.Equal(0.8f, hud.nextWaveRefresh.fillAmount, 1);
         Host.Seconds(4.1f);

@@ -147,24 +147,24 @@ public class StageRulesTests : SceneTest
 
     // ---------------------------------------------------------------- stage objects
 
+    // The west barrel has a block of the stage within its blast radius.
     [Fact]
     public void BarrelBlastHurtsEnemiesAndBlocksWithinItsRadiusOnly()
     {
         Load("Stage 1");
-        var barrel = Object.FindObjectsOfType<ExplosiveBarrel>().First(b => b.transform.position.x > 0f);
+        var barrel = Object.FindObjectsOfType<ExplosiveBarrel>().First(b => b.transform.position.x < 0f);
         var blocks = Object.FindObjectsOfType<DestroyableBlock>();
         var enemy = Find<WaveSpawner>().enemyLevels[0].enemies[0];
         var near = Object.Instantiate(enemy, barrel.transform.position + new Vector3(0f, 1.5f, 0f), Quaternion.identity).GetComponent<EnemyControl>();
         var far = Object.Instantiate(enemy, barrel.transform.position + new Vector3(0f, -3f, 0f), Quaternion.identity).GetComponent<EnemyControl>();
-        blocks[0].transform.position = barrel.transform.position + new Vector3(-1.5f, 0f, 0f);
         Host.Frame();
 
         barrel.TakeDamage(barrel.health);
         Host.Frames(2);
         Assert.True(!near);
         Assert.True(far.health > 0f);
-        Assert.False(blocks[0].blockCollider.enabled);
-        Assert.All(blocks.Skip(1), b => Assert.True(b.blockCollider.enabled));
+        var broken = Assert.Single(blocks, b => !b.blockCollider.enabled);
+        Assert.InRange(Vector3.Distance(broken.transform.position, barrel.transform.position), 0f, barrel.explosionRadius);
     }
 
     [Fact]
