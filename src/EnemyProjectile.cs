@@ -33,16 +33,11 @@ public class EnemyProjectile : MonoBehaviour
         impactPosition = collision.contacts[0].point;
 
         if (collision.collider.CompareTag("Player"))
-        {
             collision.collider.GetComponentInParent<PlayerController>().TakeDamage(damage);
-            Hit();
-        }
-        // Enemies, their shields and other enemy shots are kept apart by the layers; anything else
-        // stops the shot.
-        else
-        {
-            Hit();
-        }
+
+        // Enemies, their shields and other enemy shots are kept apart by the layers; whatever it
+        // meets stops the shot.
+        Hit();
     }
 
     public void Hit()
