@@ -99,8 +99,6 @@ public class ChargeEnemyBOSS : MonoBehaviour {
         playerCheckLayerMask = ~playerCheckLayerMask;
 
 
-        ogMaxVelocity = maxVelocity;
-
 
         player = GameObject.Find("Player");
 
