@@ -68,15 +68,9 @@ public class EnemyControl : MonoBehaviour
             stunTimeLeft = stunTime;
         }
 
-        // dead stops Die from running again for hits in the same frame, because Destroy only
-        // takes effect at the end of the frame.
-        if (!dead)
+        if (health < 0 || health == 0)
         {
-            if (health < 0 || health == 0)
-            {
-                dead = true;
-                Die();
-            }
+            Eliminate();
         }
     }
 
@@ -85,6 +79,8 @@ public class EnemyControl : MonoBehaviour
     /// </summary>
     public void Eliminate()
     {
+        // dead stops Die from running again for hits in the same frame, because Destroy only
+        // takes effect at the end of the frame.
         if (!dead)
         {
             dead = true;
