@@ -242,10 +242,11 @@ public class GameOverMenu : MonoBehaviour
         AndroidJavaObject jo = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
         jo.Call("runOnUiThread", new AndroidJavaRunnable(() => {
             new AndroidJavaClass("com.garrara.wpfxyj.mz.MyUtils").CallStatic("shiping1");
-            Debug.Log("GameOverMenu,Retry1");
-            canvas.GetComponent<CanvasGroup>().interactable = false;
-            sceneFader.FadeTo(SceneManager.GetActiveScene().name);
         }));
+        // Engine calls stay on the game's thread; only the ad call runs on the platform UI thread.
+        Debug.Log("GameOverMenu,Retry1");
+        canvas.GetComponent<CanvasGroup>().interactable = false;
+        sceneFader.FadeTo(SceneManager.GetActiveScene().name);
     }
 
     public void SaveScore()

@@ -58,8 +58,8 @@ public class MusicManager : MonoBehaviour
             if(availableSongs.Count == tracks.Length)
             {
                 // On a full list, the track that ended the last round is redrawn so it does not
-                // play twice in a row.
-                if (randomIndex == lastTrackPlayed)
+                // play twice in a row, unless it is the only track.
+                if (randomIndex == lastTrackPlayed && tracks.Length > 1)
                 {
                     ShuffleMusic();
                 }

@@ -449,12 +449,11 @@ public class PlayerController : MonoBehaviour
                     }
                     else
                     {
-                        Instantiate(currentProjectile, currentFirepoints[i].position, currentFirepoints[i].rotation);
+                        PlayerProjectile currentProjectileScript = Instantiate(currentProjectile, currentFirepoints[i].position, currentFirepoints[i].rotation).GetComponent<PlayerProjectile>();
                         
 
                         if (abilityManager.abilityActive && SaveManager.Instance.state.equipedAbilityIndex == 4)
                         {
-                            PlayerProjectile currentProjectileScript = Instantiate(currentProjectile, currentFirepoints[i].position, currentFirepoints[i].rotation).GetComponent<PlayerProjectile>();
                             currentProjectileScript.damage *= 2;
                         }
 
@@ -481,11 +480,10 @@ public class PlayerController : MonoBehaviour
                 }
                 else
                 {
-                    Instantiate(currentProjectile, currentFirepoints[randomFirePoint].position, currentFirepoints[randomFirePoint].rotation);
+                    PlayerProjectile currentProjectileScript = Instantiate(currentProjectile, currentFirepoints[randomFirePoint].position, currentFirepoints[randomFirePoint].rotation).GetComponent<PlayerProjectile>();
 
                     if (abilityManager.abilityActive && SaveManager.Instance.state.equipedAbilityIndex == 4)
                     {
-                        PlayerProjectile currentProjectileScript = Instantiate(currentProjectile, currentFirepoints[randomFirePoint].position, currentFirepoints[randomFirePoint].rotation).GetComponent<PlayerProjectile>();
                         currentProjectileScript.damage *= 2;
                     }
                     

@@ -191,7 +191,7 @@ public class PlayerProjectile : MonoBehaviour
 
             if (stunAtempt <= stunChance)
             {
-                collider.GetComponentInParent<EnemyControl>().TakeDamage(damage, stun);
+                collider.GetComponentInParent<EnemyControl>().TakeDamage(damage, true);
             }
             else
             {

@@ -332,6 +332,7 @@ public class ShipSetup : MonoBehaviour
         }
 
         SaveManager.Instance.state.upgradePoints = SaveManager.Instance.state.level;
+        SaveManager.Instance.state.spentUpgradePoints = 0;
         SaveManager.Instance.state.pointsInHealth = 0;
         SaveManager.Instance.state.pointsInDamage = 0;
         SaveManager.Instance.state.pointsInSpeed = 0;

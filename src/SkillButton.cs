@@ -374,10 +374,11 @@ public class SkillButton : MonoBehaviour
                 SaveManager.Instance.RemoveDefensiveSkill(skillIndex);
             }
 
-            SaveManager.Instance.state.upgradePoints += upgradePointCost;
-            // The remove animation plays only if the node was actually purchased.
+            // Points come back, and the remove animation plays, only if the node was actually
+            // purchased.
             if (purchased == true)
             {
+                SaveManager.Instance.state.upgradePoints += upgradePointCost;
                 animator.Play("Skill Button Remove", -1, 0f);
             }
             purchased = false;
@@ -420,8 +421,10 @@ public class SkillButton : MonoBehaviour
             button.interactable = false;
         }
 
+        // Still purchased here means RemoveSkill refused, so its points are refunded here.
         if (purchased == true)
         {
+            SaveManager.Instance.state.upgradePoints += upgradePointCost;
             animator.Play("Skill Button Remove", -1, 0f);
         }
 

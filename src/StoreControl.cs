@@ -674,6 +674,7 @@ public class StoreControl : MonoBehaviour
 
         if (SaveManager.Instance.IsTrailOwned(currentIndex))
         {
+            SetTrail(currentIndex);
             return;
         }
 
@@ -693,6 +694,7 @@ public class StoreControl : MonoBehaviour
 
         if (SaveManager.Instance.IsShipOwned(currentIndex))
         {
+            SetShip(currentIndex);
             return;
         }
 
@@ -712,6 +714,7 @@ public class StoreControl : MonoBehaviour
 
         if (SaveManager.Instance.IsAbilityOwned(currentIndex))
         {
+            SetAbility(currentIndex);
             return;
         }
 
@@ -731,6 +734,7 @@ public class StoreControl : MonoBehaviour
 
         if (SaveManager.Instance.IsTowerOwned(currentIndex))
         {
+            SetTower(currentIndex);
             return;
         }
 

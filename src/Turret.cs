@@ -41,7 +41,7 @@ public class Turret : MonoBehaviour
     {
         if (enemyCollider != null)
         {
-            // The ray checks the last enemy stored in Update, so the result can lag one poll
+            // The ray checks the nearest enemy stored in Update, so the result can lag one poll
             // behind.
             targetCheck = Physics2D.Raycast(transform.position, enemyCollider.transform.position - transform.position, Mathf.Infinity, layerMask);
         }
@@ -59,17 +59,17 @@ public class Turret : MonoBehaviour
             {
                 float dist = Vector3.Distance(col.transform.position, transform.position);
 
-                if (col.CompareTag("Enemy"))
+                if (col.CompareTag("Enemy") && dist < minDist)
                 {
+                    // The ray is cast toward the nearest enemy, which is attacked only while that
+                    // ray hit an enemy.
                     enemyCollider = col;
+                    minDist = dist;
+                    canAttack = targetCheck.collider != null && targetCheck.collider.CompareTag("Enemy");
 
-                    // Every in-range enemy is accepted while the latest ray hit an enemy, so
-                    // nearest-target choice relies on that shared result.
-                    if (dist < minDist && targetCheck.collider != null && targetCheck.collider.CompareTag("Enemy"))
+                    if (canAttack)
                     {
-                        canAttack = true;
                         target = col.transform.position;
-                        minDist = dist;
                     }
                 }
             }

@@ -190,14 +190,13 @@ public class TurretBox : MonoBehaviour
             {
                 cost = levels[turretLevel + 1].cost;
             }
+			turretLevelText = "Lv" + (turretLevel + 2).ToString ();
 		}
 		else 
 		{
 			maxLevelReached = true;
 			turretLevelText = "LvMAX";
 		}
-		// This runs after the max branch as well, so it replaces the LvMAX text.
-		turretLevelText = "Lv" + (turretLevel + 2).ToString ();
 		turret.lookSpeed = levels [turretLevel].newLookSpeed;
         if (SaveManager.Instance.IsDefensiveSkillUnlocked(8) == true)
         {

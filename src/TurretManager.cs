@@ -98,9 +98,12 @@ public class TurretManager : MonoBehaviour
 					minDistance = dist;
 				}
 			}
+			// closestBox keeps its last value; if no crate has qualified yet there is none to show.
+			if (closestBox == null)
+			{
+				return;
+			}
 			selectSprite.SetActive (true);
-			// closestBox keeps its last value; if no crate qualifies on the first call it is still
-			// null here.
 			selectSprite.transform.position = closestBox.transform.position;
 			turretCanvas.transform.position = closestBox.transform.position;
             if (closestBox.cost <= player.gold)

@@ -227,7 +227,8 @@ public class WaveSpawner : MonoBehaviour
         if (autoChangeEnemyLevel)
         {
             // Counts waves from zero; with wavesBeforeNewEnemy 5 the level rises on every fifth
-            // completed wave and the counter restarts.
+            // completed wave, its enemies join the pool while enemyLevels has that level, and the
+            // counter restarts.
             if (wavesPastTillNextLevel < wavesBeforeNewEnemy - 1)
             {
                 wavesPastTillNextLevel++;
@@ -235,6 +236,10 @@ public class WaveSpawner : MonoBehaviour
             else if (wavesPastTillNextLevel == wavesBeforeNewEnemy - 1)
             {
                 enemyLevel++;
+                if (enemyLevel <= enemyLevels.Length)
+                {
+                    enemies.AddRange(enemyLevels[enemyLevel - 1].enemies);
+                }
                 wavesPastTillNextLevel = 0;
             }
         }
@@ -454,9 +459,9 @@ public class WaveSpawner : MonoBehaviour
         // enemies; each attempt, spawned or not, waits newTBS.
         for (int i = 0; i < totalEnemiesToSpawn + enemiesBlockedFromSpawning; i++)
         {
-            // Equality check against the cap, so it relies on the active count never passing
-            // maxActiveAtOnce.
-            if (spawnedEnemies.Count == maxActiveAtOnce)
+            // Waits while the active count is at or above the cap, which may have been lowered
+            // meanwhile.
+            if (spawnedEnemies.Count >= maxActiveAtOnce)
             {
                 yield return new WaitUntil(CanSpawnEnemies);
             }
@@ -542,7 +547,7 @@ public class WaveSpawner : MonoBehaviour
 
     private bool CanSpawnEnemies()
     {
-        if (spawnedEnemies.Count == maxActiveAtOnce)
+        if (spawnedEnemies.Count >= maxActiveAtOnce)
         {
             return false;
         }
@@ -574,7 +579,7 @@ public class WaveSpawner : MonoBehaviour
         // loop at once.
         for (int i = 0, j = 0; j < enemyCounts[i]; j++)
         {
-            if (spawnedEnemies.Count == maxActiveAtOnce)
+            if (spawnedEnemies.Count >= maxActiveAtOnce)
             {
                 yield return new WaitUntil(CanSpawnEnemies);
             }

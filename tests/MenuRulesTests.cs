@@ -198,6 +198,11 @@ public class MenuRulesTests : SceneTest
         var owned = new[] { save.IsWeaponOwned(1), save.IsTrailOwned(1), save.IsShipOwned(1), save.IsAbilityOwned(1), save.IsTowerOwned(1) };
         Assert.Equal(new[] { "W", "Tr", "S", "A", "To" }.Select(c => c == code), owned);
         Assert.Equal(1000 - cost, Save.crystals);
+
+        // Picked again, an owned item is equipped (weapons go into the slots instead).
+        select[code](1);
+        var equipped = new[] { Save.equipedTrailIndex, Save.equipedShipIndex, Save.equipedAbilityIndex, Save.equipedTowerIndex };
+        Assert.Equal(new[] { "Tr", "S", "A", "To" }.Select(c => c == code ? 1 : 0), equipped);
     }
 
     [Fact]
@@ -257,6 +262,23 @@ public class MenuRulesTests : SceneTest
         Assert.Equal(sold, skills[sell].skillInfoButtonText.GetComponentInParent<Button>().interactable);
         skills[sell].RemoveSkill();
         Assert.Equal((!sold, points + (sold ? skills[sell].upgradePointCost : 0)), (SaveManager.Instance.IsOffensiveSkillUnlocked(sell), Save.upgradePoints));
+    }
+
+    // Only bought skills give points back: none for one never bought, and a cleared parent's
+    // even though its bought child keeps it from being sold.
+    [Fact]
+    public void ClearingRefundsOnlyBoughtSkills()
+    {
+        Saved(s => s.upgradePoints = 20);
+        Load("Main Menu");
+        var skills = Find<ShipSetup>().skillButtons;
+        skills[0].SkillToggle();
+        skills[1].SkillToggle();
+        int points = Save.upgradePoints;
+        skills[2].RemoveSkill();
+        Assert.Equal(points, Save.upgradePoints);
+        skills[0].ClearSkill();
+        Assert.Equal((points + skills[0].upgradePointCost, false), (Save.upgradePoints, skills[0].purchased));
     }
 
     [Fact]

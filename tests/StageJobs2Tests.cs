@@ -217,6 +217,25 @@ public class StageJobs2Tests : SceneTest
         Assert.Equal(-80f, Volume(music.music.audioMixer, "MUSICVOLUME"));
     }
 
+    // With a single track, each new round plays that track again.
+    [Fact]
+    public void MusicWithOneTrackRepeatsIt()
+    {
+        SceneManager.LoadScene("Stage 1");
+        var music = Find<MusicManager>();
+        music.tracks = music.tracks.Take(1).ToArray();
+        music.tracks[0].clip.length = 0.5f;
+        int starts = 0;
+        bool playing = false;
+        Assert.True(Host.RunUntil(() =>
+        {
+            if (music.tracks[0].isPlaying && !playing)
+                starts++;
+            playing = music.tracks[0].isPlaying;
+            return starts == 2;
+        }, 3f));
+    }
+
     [Fact]
     public void Job27_DevKeysChangeLevelAndCrystals()
     {

@@ -51,7 +51,7 @@ public class StageJobsTests : SceneTest
     }
 
     // The player's shots that leave the gun over the given time.
-    static List<PlayerProjectile> Fired(float seconds)
+    internal static List<PlayerProjectile> Fired(float seconds)
     {
         var seen = new HashSet<PlayerProjectile>(UnityEngine.Object.FindObjectsOfType<PlayerProjectile>());
         var shots = new List<PlayerProjectile>();
@@ -376,5 +376,40 @@ public class StageJobsTests : SceneTest
             return false;
         }, 30f);
         Assert.Equal((5, WaveSpawner.SpawnState.SPAWNING), (most, ws.state));
+    }
+
+    // A cap lowered below the enemies alive holds the spawning until they fall below it.
+    [Fact]
+    public void LoweredCapHoldsTheSpawningWhileMoreAreAlive()
+    {
+        var pc = Stage();
+        var ws = Find<WaveSpawner>();
+        ws.nextWave = 5;
+        Assert.True(Host.RunUntil(() =>
+        {
+            pc.health = 100f;
+            return GameObject.FindGameObjectsWithTag("Enemy").Length == 7;
+        }, 40f));
+        ws.maxActiveAtOnce = 5;
+        int most = 0;
+        Host.RunUntil(() =>
+        {
+            pc.health = 100f;
+            most = Math.Max(most, GameObject.FindGameObjectsWithTag("Enemy").Length);
+            return false;
+        }, 10f);
+        Assert.Equal(7, most);
+    }
+
+    // With the level raised after every wave, clearing wave 1 opens level 2 to the random waves.
+    [Fact]
+    public void AutomaticLevelRiseAddsTheNextLevelsEnemies()
+    {
+        var pc = Stage();
+        var ws = Find<WaveSpawner>();
+        ws.autoChangeEnemyLevel = true;
+        ws.wavesBeforeNewEnemy = 1;
+        Assert.True(ShootUntil(() => NearestEnemy(), () => ws.nextWave == 1, 25f));
+        Assert.Equal(ws.enemyLevels[0].enemies.Concat(ws.enemyLevels[1].enemies), ws.enemies);
     }
 }

@@ -40,6 +40,25 @@ public class StageRulesTests : SceneTest
         Assert.Equal(0.02f, Time.fixedDeltaTime);
     }
 
+    // Vex doubles each shot's damage, adding no shot: the Twin fires two shots of 30 from its two
+    // fire points, the Rapid one of 18 from a random one.
+    [Theory]
+    [InlineData(1, 2, 30f)]
+    [InlineData(3, 1, 18f)]
+    public void VexDoublesTheDamageOfEachShot(int weapon, int shots, float damage)
+    {
+        MenuJobsTests.Saved(s => { s.equipedWeaponFirstIndex = weapon; s.equipedAbilityIndex = 4; });
+        var player = StageJobsTests.Stage();
+        player.power = 80f;
+        Host.Frame();
+        Find<PlayerHud>().SpecialAbility();
+        Input.touchCount = 1;
+        player.fireStick.SetTouch(new Vector2(0.6f, 0.8f));
+        var fired = StageJobsTests.Fired(0.05f);
+        Assert.Equal(shots, fired.Count);
+        Assert.All(fired, shot => Assert.Equal(damage, shot.damage));
+    }
+
     [Fact]
     public void OffensiveSkillOneDrainsPowerSlowerSoTheAbilityLastsLonger()
     {
@@ -127,6 +146,28 @@ public class StageRulesTests : SceneTest
         var enemy = Object.Instantiate(Find<WaveSpawner>().enemyLevels[0].enemies[0], crate.transform.position + new Vector3(1.5f, 0f, 0f), Quaternion.identity).GetComponent<EnemyControl>();
         Host.Seconds(1.5f);
         Assert.True(!enemy || enemy.health < 40f);
+    }
+
+    // The turret aims at the nearest enemy only while it can see it: one hidden behind a block
+    // draws no fire; once it is gone, the farther one in sight is shot.
+    [Fact]
+    public void TowerHoldsFireWhileTheNearestEnemyIsHidden()
+    {
+        Load("Stage 1");
+        Find<WaveSpawner>().enabled = false;
+        var crate = Find<TurretManager>().turretBoxList[1];
+        crate.BuildTurret();
+        var enemy = Find<WaveSpawner>().enemyLevels[0].enemies[0];
+        var hidden = Object.Instantiate(enemy, crate.transform.position + new Vector3(3f, -3f, 0f), Quaternion.identity);
+        var seen = Object.Instantiate(enemy, crate.transform.position + new Vector3(-4.5f, 0f, 0f), Quaternion.identity).GetComponent<EnemyControl>();
+        foreach (var ai in new[] { hidden, seen.gameObject })
+            ai.GetComponent<ShootingEnemy>().enabled = false;
+        Host.Seconds(1f);
+        Assert.Null(Find<TurretProjectile>());
+
+        Object.Destroy(hidden);
+        Host.Seconds(1.5f);
+        Assert.True(seen.health < 40f);
     }
 
     [Fact]
