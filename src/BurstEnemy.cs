@@ -142,9 +142,8 @@ public class BurstEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        // Throws if the ray hits nothing, since collider is then null; the ray must always hit
-        // something, at least the player.
-        if (playerCheck.collider.CompareTag("Player"))
+        // A ray that hits nothing gives no line of sight.
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -248,7 +247,7 @@ public class BurstEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2 : maxVelocity))
         {
             if (enemyControl.stunned == true)
             {
@@ -350,6 +349,10 @@ public class BurstEnemy : MonoBehaviour
             // the previous avoidDir.
             RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
             if (hitRight.distance > hitLeft.distance)
             {

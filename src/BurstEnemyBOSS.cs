@@ -210,7 +210,7 @@ public class BurstEnemyBOSS : MonoBehaviour
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask); //cast ray towards player
         // The target layer mask must not exclude the Player's layer, so the ray can reach the
         // player and return a collider.
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -364,8 +364,8 @@ public class BurstEnemyBOSS : MonoBehaviour
         reloading = false; //set reloading to false
     }
     /// <summary>
-    /// Picks the strafe side with the longer clear ray. A miss reads distance 0, so an open side
-    /// can lose. With equal distances, avoidDir stays as it was.
+    /// Picks the strafe side with the longer clear ray; a miss counts as endless room. With equal
+    /// distances, avoidDir stays as it was.
     /// </summary>
     void ChoseDir()
     {
@@ -373,6 +373,11 @@ public class BurstEnemyBOSS : MonoBehaviour
         {
             RaycastHit2D rayLeft = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask); //cast ray
             RaycastHit2D rayRight = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask); //cast ray
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!rayLeft) rayLeft.distance = Mathf.Infinity;
+            if (!rayRight) rayRight.distance = Mathf.Infinity;
+
             if (rayLeft.distance > rayRight.distance)
             {
                 avoidDir = 0; //go in the direction with the bigger distance to avoid

@@ -150,9 +150,8 @@ public class ChargeEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        // Throws if the ray hits nothing; the player must always be hit when nothing else is in
-        // the way.
-        if(playerCheck.collider.CompareTag("Player"))
+        // A ray that hits nothing gives no line of sight.
+        if(playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -243,7 +242,7 @@ public class ChargeEnemy : MonoBehaviour
             }
         }
 
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2 : maxVelocity))
         {
             if(enemyControl.stunned == true)
             {
@@ -316,6 +315,10 @@ public class ChargeEnemy : MonoBehaviour
         {
             RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
             RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
             if (hitRight.distance > hitLeft.distance)
             {

@@ -102,13 +102,9 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
         player = GameObject.Find("Player");
 
-        // Ghost bosses skip the raycasts entirely and always count as having line of sight, so
-        // they charge through walls.
-        if (ghostEnemy ) {
-            lineOfSight = true;
-        } else {
-            InvokeRepeating("CastRays", 0f, 0.05f);
-        }
+        // Ghost states skip the line-of-sight ray in CastRays and always count as having line of
+        // sight, so they charge through walls.
+        InvokeRepeating("CastRays", 0f, 0.05f);
 
 
 
@@ -224,7 +220,7 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
         rayHit = Physics2D.Raycast(rayPos.position, rayPos.up, 1.25f, rayHitLayerMask);
 
-        if (player != null) {
+        if (player != null && !ghostEnemy) {
             CheckLineOfSight();
         } else {
             lineOfSight = true;
@@ -238,8 +234,8 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        // This throws if the ray hits nothing, because collider is then null.
-        if (playerCheck.collider.CompareTag("Player")) {
+        // A ray that hits nothing gives no line of sight.
+        if (playerCheck && playerCheck.collider.CompareTag("Player")) {
             lineOfSight = true;
         } else {
             lineOfSight = false;
@@ -378,10 +374,14 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
         if (!dirChosen) {
 
-            // When both distances are equal (for example, neither ray hits anything, so both are
-            // 0), avoidDir keeps its previous value.
+            // When both distances are equal (for example, neither ray hits anything), avoidDir
+            // keeps its previous value.
             RaycastHit2D raycastL = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
             RaycastHit2D raycastR = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!raycastL) raycastL.distance = Mathf.Infinity;
+            if (!raycastR) raycastR.distance = Mathf.Infinity;
 
             if (raycastL.distance > raycastR.distance) {
                 avoidDir = 0;

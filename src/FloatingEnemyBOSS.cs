@@ -163,7 +163,10 @@ public class FloatingEnemyBOSS : MonoBehaviour {
     IEnumerator BladeRefresh() {
         maxVelocity = 8f;
         yield return new WaitForSeconds(1f);
-        maxVelocity = 4f;
+        // A switch to the default state meanwhile keeps that state's cap.
+        if (blade) {
+            maxVelocity = 4f;
+        }
     }
 
 
@@ -214,6 +217,10 @@ public class FloatingEnemyBOSS : MonoBehaviour {
 
                 RaycastHit2D raycastL = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
                 RaycastHit2D raycastR = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+                // A ray that hits nothing has all the room there is, not distance 0.
+                if (!raycastL) raycastL.distance = Mathf.Infinity;
+                if (!raycastR) raycastR.distance = Mathf.Infinity;
 
                 // When the distances are equal, neither branch runs and avoidDir keeps its
                 // previous value.

@@ -177,7 +177,7 @@ public class LaserEnemy : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -443,7 +443,7 @@ public class LaserEnemy : MonoBehaviour
         }
 
         //Velocity limitation to not zoom too quickly
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2 : maxVelocity))
         {
             if (enemyControl.stunned)
             {
@@ -613,6 +613,10 @@ public class LaserEnemy : MonoBehaviour
 
             var checkRay1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             var checkRay2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!checkRay1) checkRay1.distance = Mathf.Infinity;
+            if (!checkRay2) checkRay2.distance = Mathf.Infinity;
 
             // When both distances are equal, neither branch runs and avoidDir keeps its previous
             // value.

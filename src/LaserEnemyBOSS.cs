@@ -85,6 +85,7 @@ public class LaserEnemyBOSS : MonoBehaviour
     private bool lineOfSight = false;
 
     private bool stoppedLaser = false;
+    private int laserShot;
 
     private bool startFiring = false;
     /// <summary>
@@ -340,7 +341,7 @@ public class LaserEnemyBOSS : MonoBehaviour
         // meets is tagged Player.
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -580,16 +581,18 @@ public class LaserEnemyBOSS : MonoBehaviour
     }
 
     /// <summary>
-    /// stoppedLaser lets an early stop from a state switch skip this timed stop.
+    /// stoppedLaser lets an early stop from a state switch skip this timed stop, and laserShot
+    /// keeps it from stopping a later shot.
     /// </summary>
     private IEnumerator LaserTime()
     {
         stoppedLaser = false;
+        int shot = ++laserShot;
         float ogLookSpeed = lookSpeed;
         lookSpeed = fireLookSpeed;
         yield return new WaitForSeconds(laserTime);
 
-        if (!stoppedLaser)
+        if (!stoppedLaser && shot == laserShot)
         {
             StopLaserTime(ogLookSpeed);
         }
@@ -691,10 +694,12 @@ public class LaserEnemyBOSS : MonoBehaviour
     {
         if (!dirChosen)
         {
-            // A ray that hits nothing reports distance 0, so a fully open side counts as the
-            // shorter one.
             RaycastHit2D Hit1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D Hit2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!Hit1) Hit1.distance = Mathf.Infinity;
+            if (!Hit2) Hit2.distance = Mathf.Infinity;
 
             // Turns toward the side with more room. On a tie, the previous avoidDir is kept.
             if (Hit1.distance > Hit2.distance)

@@ -93,6 +93,10 @@ public class MMEnemy0 : MonoBehaviour
             RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
             Debug.DrawRay(rayPos.position, -rayPos.right, Color.blue);
 
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
+
             // Goes toward the side with more free space; when distances are equal avoidDir keeps
             // its previous value.
             if (hitRight.distance > hitLeft.distance)

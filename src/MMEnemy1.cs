@@ -148,6 +148,10 @@ public class MMEnemy1 : MonoBehaviour
 			RaycastHit2D hitL = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 			Debug.DrawRay(rayPos.position, -rayPos.right, Color.blue);
 
+			// A ray that hits nothing has all the room there is, not distance 0.
+			if (!hitR) hitR.distance = Mathf.Infinity;
+			if (!hitL) hitL.distance = Mathf.Infinity;
+
 			// Turns toward the side with the farther hit; on equal distances, or when neither ray
 			// hits, the previous avoidDir stays.
 			if (hitR.distance > hitL.distance)

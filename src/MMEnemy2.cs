@@ -145,6 +145,10 @@ public class MMEnemy2 : MonoBehaviour
 			RaycastHit2D hitL = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 			Debug.DrawRay(rayPos.position, -rayPos.right, Color.blue);
 
+			// A ray that hits nothing has all the room there is, not distance 0.
+			if (!hitR) hitR.distance = Mathf.Infinity;
+			if (!hitL) hitL.distance = Mathf.Infinity;
+
 			if (hitR.distance > hitL.distance)
 				avoidDir = 0;
 			if (hitL.distance > hitR.distance)

@@ -126,7 +126,7 @@ public class SeekshotEnemy : MonoBehaviour
         // decides sight. A hit tagged Player means nothing unmasked is in between.
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
 
-        if(playerCheck.collider.CompareTag("Player"))
+        if(playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -223,10 +223,10 @@ public class SeekshotEnemy : MonoBehaviour
     }
 
         //limits velocity
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2f : maxVelocity))
         {
-            // Only speeds above maxVelocity are cut. A stunned enemy gets no thrust and is cut to
-            // half of maxVelocity instead.
+            // Speeds above maxVelocity are cut. A stunned enemy gets no thrust and is cut to half
+            // of maxVelocity instead.
             if (enemyControl.stunned)
             {
                 rb.velocity = Vector3.ClampMagnitude(rb.velocity, maxVelocity / 2f);
@@ -310,6 +310,10 @@ public class SeekshotEnemy : MonoBehaviour
 
             //raycast left
             RaycastHit2D leftCheck = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);            
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!rightCheck) rightCheck.distance = Mathf.Infinity;
+            if (!leftCheck) leftCheck.distance = Mathf.Infinity;
 
             //biases towards the longer raycast
             if (rightCheck.distance > leftCheck.distance)

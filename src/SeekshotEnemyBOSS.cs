@@ -207,7 +207,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
         //changes the value of line of sight depending on the raycast and whether or not it looks at the player
-        if (playerCheck.collider.CompareTag("Player"))
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -361,6 +361,10 @@ public class SeekshotEnemyBOSS : MonoBehaviour
             // not match the directions they cast.
             RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
 
             //picks the side with more free space
             if (hitLeft.distance > hitRight.distance)

@@ -124,7 +124,7 @@ public class ShootingEnemy : MonoBehaviour
         // Player tag means the path is clear.
         playerCheck = Physics2D.Raycast(rayPos.position, (player.transform.position - rayPos.position), Mathf.Infinity, playerCheckLayerMask);
 
-        if(playerCheck.collider.CompareTag("Player"))
+        if(playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -220,9 +220,9 @@ public class ShootingEnemy : MonoBehaviour
     }
 
         //limits velocity
-        if (rb.velocity.magnitude > maxVelocity)
+        if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2f : maxVelocity))
         {
-            // Only speeds above maxVelocity are cut. When stunned, the cap drops to half of
+            // Speeds above maxVelocity are cut. When stunned, the cap drops to half of
             // maxVelocity.
             if (enemyControl.stunned)
             {
@@ -307,6 +307,10 @@ public class ShootingEnemy : MonoBehaviour
 
             //raycast left
             RaycastHit2D leftCheck = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);            
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!rightCheck) rightCheck.distance = Mathf.Infinity;
+            if (!leftCheck) leftCheck.distance = Mathf.Infinity;
 
             //biases towards the longer raycast
             if (rightCheck.distance > leftCheck.distance)

@@ -199,9 +199,8 @@ public class ShootingEnemyBOSS : MonoBehaviour
     {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask);
 
-        // This assumes the ray always hits something; a cast that hits nothing leaves collider
-        // null.
-        if (playerCheck.collider.CompareTag("Player"))
+        // A cast that hits nothing leaves collider null and gives no line of sight.
+        if (playerCheck && playerCheck.collider.CompareTag("Player"))
         {
             lineOfSight = true;
         }
@@ -319,6 +318,10 @@ public class ShootingEnemyBOSS : MonoBehaviour
         {
             RaycastHit2D rightCheck = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
             RaycastHit2D leftCheck = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!rightCheck) rightCheck.distance = Mathf.Infinity;
+            if (!leftCheck) leftCheck.distance = Mathf.Infinity;
 
             // The boss steers toward the side with more free space. With equal distances, avoidDir
             // keeps its previous value.

@@ -151,7 +151,7 @@ public class TeleportEnemy : MonoBehaviour
         // is tagged Player.
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position, Mathf.Infinity, playerCheckLayerMask );
 
-        if(playerCheck.collider.CompareTag("Player"))
+        if(playerCheck && playerCheck.collider.CompareTag("Player"))
       {
          lineOfSight = true;
       }
@@ -278,7 +278,7 @@ public class TeleportEnemy : MonoBehaviour
       }
 
       // A stunned enemy is capped at half speed, e.g. 2.5 with maxVelocity 5.
-      if (rb.velocity.magnitude > maxVelocity)
+      if (rb.velocity.magnitude > (enemyControl.stunned ? maxVelocity / 2 : maxVelocity))
       {
             if(enemyControl.stunned)
             {
@@ -420,9 +420,9 @@ public class TeleportEnemy : MonoBehaviour
       // infinite wait.
       yield return new WaitForSeconds(1 / teleportRate);
 
+      // readyToTp is left to FixedUpdate, which checks range and line of sight.
       refreshing = false;
       teleporting = false;
-      readyToTp = true;
    }
 
    IEnumerator Reload()
@@ -441,6 +441,10 @@ public class TeleportEnemy : MonoBehaviour
       {
       RaycastHit2D leftRay = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
       RaycastHit2D rightRay = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+
+      // A ray that hits nothing has all the room there is, not distance 0.
+      if (!leftRay) leftRay.distance = Mathf.Infinity;
+      if (!rightRay) rightRay.distance = Mathf.Infinity;
 
       // When both distances are equal, avoidDir keeps its previous value.
       if(leftRay.distance > rightRay.distance)

@@ -250,9 +250,9 @@ public class TeleportEnemyBOSS : MonoBehaviour {
         playerCheck = Physics2D.Raycast(rayPos.position, player.transform.position - rayPos.position,
             Mathf.Infinity, playerCheckLayerMask);
 
-        // This reads collider without a null check, so the ray has to hit something. That holds
-        // only while the player collider lies in the unmasked layers.
-        if (playerCheck.collider.CompareTag("Player")) {
+        // A ray that hits nothing, as when the player collider lies in a masked layer, gives no
+        // line of sight.
+        if (playerCheck && playerCheck.collider.CompareTag("Player")) {
             lineOfSight = true;
         } else {
             lineOfSight = false;
@@ -493,6 +493,10 @@ public class TeleportEnemyBOSS : MonoBehaviour {
 
             RaycastHit2D right = Physics2D.Raycast(rayPos.position, -rayPos.right,
                 Mathf.Infinity, layerMask);
+
+            // A ray that hits nothing has all the room there is, not distance 0.
+            if (!left) left.distance = Mathf.Infinity;
+            if (!right) right.distance = Mathf.Infinity;
 
             if (left.distance > right.distance) {
                 avoidDir = 0;

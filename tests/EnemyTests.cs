@@ -124,6 +124,28 @@ public class EnemyTests : SceneTest
         Assert.True(Host.RunUntil(() => pc.health < 100f, 3f));
     }
 
+    // The Teleport enemy jumps next to the player within its fire distance (6), and not again once
+    // its cooldown ends while the player is farther away.
+    [Fact]
+    public void TeleportEnemyJumpsOnlyWithinItsFireDistance()
+    {
+        Fight().health = 10000f;
+        var enemy = Spawn(EnemyPrefabs.Enemies()[5], 0f, 5f);
+        int jumps = 0;
+        var last = enemy.transform.position;
+        bool Jumped()
+        {
+            if ((enemy.transform.position - last).magnitude > 1.5f)
+                jumps++;
+            last = enemy.transform.position;
+            return false;
+        }
+        Assert.True(Host.RunUntil(() => Jumped() || jumps == 1, 5f));
+        pc.transform.position = new Vector3(-15f, -13f, 0f);
+        Host.RunUntil(Jumped, 3f);
+        Assert.Equal(1, jumps);
+    }
+
     // After a charge the Charge boss's speed cap is its state's again (3), not the component's 5.
     [Fact]
     public void ChargeBossReturnsToItsStateCapAfterACharge()
@@ -133,6 +155,21 @@ public class EnemyTests : SceneTest
         Assert.True(Host.RunUntil(() => ai.maxVelocity == 9f, 5f));
         Assert.True(Host.RunUntil(() => ai.maxVelocity != 9f, 1f));
         Assert.Equal(3f, ai.maxVelocity);
+    }
+
+    // A ghost state sees through walls: held in place, the Charge boss charges at the player
+    // behind a block.
+    [Fact]
+    public void ChargeBossInAGhostStateChargesThroughWalls()
+    {
+        Fight().health = 10000f;
+        pc.transform.position = new Vector3(5f, 1f, 0f); // under the block at (5, 3)
+        var prefab = EnemyPrefabs.Bosses()[2];
+        var state = prefab.GetComponent<ChargeEnemyBOSS>().bossStates[0];
+        state.ghostEnemy = true;
+        state.moveForce = 0f;
+        var ai = Spawn(prefab, 5f, 5.5f).GetComponent<ChargeEnemyBOSS>();
+        Assert.True(Host.RunUntil(() => ai.maxVelocity == 9f, 5f));
     }
 
     // A shielded boss's shield stops the player's shots; with offensive skill 11 they wear it down
@@ -159,12 +196,15 @@ public class EnemyTests : SceneTest
         Assert.Equal(skill11, shield.health < 300f);
     }
 
-    // Offensive skill 10 gives each shot a 5 % chance to stun; weak shots keep the enemy alive
-    // until one does. Stunned, it neither fires nor trails until its stun time is over.
-    [Fact]
-    public void StunningShotStopsTheEnemyFiringForItsStunTime()
+    // Offensive skill 10 gives each shot a 5 % chance to stun (a piercing Piercer shot rolls as
+    // it passes through); weak shots keep the enemy alive until one does. Stunned, it neither
+    // fires nor trails until its stun time is over.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(4)]
+    public void StunningShotStopsTheEnemyFiringForItsStunTime(int weapon)
     {
-        MenuJobsTests.Saved(s => { s.offensiveSkills = 1 << 10; s.damageMult = 0.01f; });
+        MenuJobsTests.Saved(s => { s.offensiveSkills = 1 << 10; s.damageMult = 0.01f; s.equipedWeaponFirstIndex = weapon; });
         Fight().health = 10000f;
         var enemy = Spawn(EnemyPrefabs.Enemies()[0], 0f, 4f);
         var control = enemy.GetComponent<EnemyControl>();

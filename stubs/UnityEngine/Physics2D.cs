@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
+        public float distance { get; set; }
         public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
 
