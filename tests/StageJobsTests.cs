@@ -368,13 +368,7 @@ public class StageJobsTests : SceneTest
         var ws = Find<WaveSpawner>();
         ws.maxActiveAtOnce = 5;
         ws.nextWave = 5;
-        int most = 0;
-        Host.RunUntil(() =>
-        {
-            pc.health = 100f;
-            most = Math.Max(most, GameObject.FindGameObjectsWithTag("Enemy").Length);
-            return false;
-        }, 30f);
+        int most = MostAlive(pc, 30f);
         Assert.Equal((5, WaveSpawner.SpawnState.SPAWNING), (most, ws.state));
     }
 
@@ -391,14 +385,20 @@ public class StageJobsTests : SceneTest
             return GameObject.FindGameObjectsWithTag("Enemy").Length == 7;
         }, 40f));
         ws.maxActiveAtOnce = 5;
+        Assert.Equal(7, MostAlive(pc, 10f));
+    }
+
+    // The most enemies alive at once over the given time, with the player kept alive.
+    static int MostAlive(PlayerController pc, float seconds)
+    {
         int most = 0;
         Host.RunUntil(() =>
         {
             pc.health = 100f;
             most = Math.Max(most, GameObject.FindGameObjectsWithTag("Enemy").Length);
             return false;
-        }, 10f);
-        Assert.Equal(7, most);
+        }, seconds);
+        return most;
     }
 
     // With the level raised after every wave, clearing wave 1 opens level 2 to the random waves.
