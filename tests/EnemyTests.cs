@@ -133,16 +133,17 @@ public class EnemyTests : SceneTest
         var enemy = Spawn(EnemyPrefabs.Enemies()[5], 0f, 5f);
         int jumps = 0;
         var last = enemy.transform.position;
-        bool Jumped()
+        // Counts a jump of the enemy since the last frame; never ends a run.
+        bool CountJumps()
         {
             if ((enemy.transform.position - last).magnitude > 1.5f)
                 jumps++;
             last = enemy.transform.position;
             return false;
         }
-        Assert.True(Host.RunUntil(() => Jumped() || jumps == 1, 5f));
+        Assert.True(Host.RunUntil(() => CountJumps() || jumps == 1, 5f));
         pc.transform.position = new Vector3(-15f, -13f, 0f);
-        Host.RunUntil(Jumped, 3f);
+        Host.RunUntil(CountJumps, 3f);
         Assert.Equal(1, jumps);
     }
 
