@@ -371,18 +371,18 @@ public class BurstEnemyBOSS : MonoBehaviour
     {
         if (!dirChosen)
         {
-            RaycastHit2D rayLeft = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask); //cast ray
-            RaycastHit2D rayRight = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask); //cast ray
+            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask); //cast ray
+            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask); //cast ray
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!rayLeft) rayLeft.distance = Mathf.Infinity;
-            if (!rayRight) rayRight.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
-            if (rayLeft.distance > rayRight.distance)
+            if (hitRight.distance > hitLeft.distance)
             {
                 avoidDir = 0; //go in the direction with the bigger distance to avoid
             }
-            if(rayRight.distance > rayLeft.distance)
+            if(hitLeft.distance > hitRight.distance)
             {
                 avoidDir = 1;
             }

@@ -376,18 +376,18 @@ public class ChargeEnemyBOSS : MonoBehaviour {
 
             // When both distances are equal (for example, neither ray hits anything), avoidDir
             // keeps its previous value.
-            RaycastHit2D raycastL = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
-            RaycastHit2D raycastR = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
+            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, rayHitLayerMask);
+            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, rayHitLayerMask);
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!raycastL) raycastL.distance = Mathf.Infinity;
-            if (!raycastR) raycastR.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
-            if (raycastL.distance > raycastR.distance) {
+            if (hitRight.distance > hitLeft.distance) {
                 avoidDir = 0;
             }
 
-            if (raycastR.distance > raycastL.distance) {
+            if (hitLeft.distance > hitRight.distance) {
                 avoidDir = 1;
 
             }

@@ -215,20 +215,20 @@ public class FloatingEnemyBOSS : MonoBehaviour {
 
             if (smartMovement) {
 
-                RaycastHit2D raycastL = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-                RaycastHit2D raycastR = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+                RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+                RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
                 // A ray that hits nothing has all the room there is, not distance 0.
-                if (!raycastL) raycastL.distance = Mathf.Infinity;
-                if (!raycastR) raycastR.distance = Mathf.Infinity;
+                if (!hitRight) hitRight.distance = Mathf.Infinity;
+                if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
                 // When the distances are equal, neither branch runs and avoidDir keeps its
                 // previous value.
-                if (raycastL.distance > raycastR.distance) {
+                if (hitRight.distance > hitLeft.distance) {
                     avoidDir = 0;
                 }
 
-                if (raycastR.distance > raycastL.distance) {
+                if (hitLeft.distance > hitRight.distance) {
                     avoidDir = 1;
 
                 }

@@ -611,21 +611,21 @@ public class LaserEnemy : MonoBehaviour
         {
             //Decides which way to rotate around an obstacle
 
-            var checkRay1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            var checkRay2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            var hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            var hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!checkRay1) checkRay1.distance = Mathf.Infinity;
-            if (!checkRay2) checkRay2.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
             // When both distances are equal, neither branch runs and avoidDir keeps its previous
             // value.
-            if (checkRay1.distance > checkRay2.distance)
+            if (hitRight.distance > hitLeft.distance)
             {
                 avoidDir = 0;
             }
 
-            if (checkRay2.distance > checkRay1.distance)
+            if (hitLeft.distance > hitRight.distance)
             {
                 avoidDir = 1;
             }

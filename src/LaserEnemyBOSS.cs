@@ -694,20 +694,20 @@ public class LaserEnemyBOSS : MonoBehaviour
     {
         if (!dirChosen)
         {
-            RaycastHit2D Hit1 = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D Hit2 = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!Hit1) Hit1.distance = Mathf.Infinity;
-            if (!Hit2) Hit2.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
             // Turns toward the side with more room. On a tie, the previous avoidDir is kept.
-            if (Hit1.distance > Hit2.distance)
+            if (hitRight.distance > hitLeft.distance)
             {
                 avoidDir = 0;
             }
 
-            if (Hit2.distance > Hit1.distance)
+            if (hitLeft.distance > hitRight.distance)
             {
                 avoidDir = 1;
             }

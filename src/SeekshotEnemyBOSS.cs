@@ -357,21 +357,19 @@ public class SeekshotEnemyBOSS : MonoBehaviour
         //chooses which direction is better to avoid obstacles in
         if (!dirChosen)
         {
-            // rayPos.right is cast into hitLeft and -rayPos.right into hitRight, so the names do
-            // not match the directions they cast.
-            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
             if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
             //picks the side with more free space
-            if (hitLeft.distance > hitRight.distance)
+            if (hitRight.distance > hitLeft.distance)
             {
                 avoidDir = 0;
             }
-            if (hitRight.distance > hitLeft.distance)
+            if (hitLeft.distance > hitRight.distance)
             {
                 avoidDir = 1;
             }

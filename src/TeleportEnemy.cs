@@ -439,18 +439,18 @@ public class TeleportEnemy : MonoBehaviour
    {
       if(!dirChosen)
       {
-      RaycastHit2D leftRay = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
-      RaycastHit2D rightRay = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
+      RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right, Mathf.Infinity, layerMask);
+      RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right, Mathf.Infinity, layerMask);
 
       // A ray that hits nothing has all the room there is, not distance 0.
-      if (!leftRay) leftRay.distance = Mathf.Infinity;
-      if (!rightRay) rightRay.distance = Mathf.Infinity;
+      if (!hitRight) hitRight.distance = Mathf.Infinity;
+      if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
       // When both distances are equal, avoidDir keeps its previous value.
-      if(leftRay.distance > rightRay.distance)
+      if(hitRight.distance > hitLeft.distance)
          avoidDir = 0;
 
-      if(rightRay.distance > leftRay.distance)
+      if(hitLeft.distance > hitRight.distance)
          avoidDir = 1;
 
       if(!dirChosen)

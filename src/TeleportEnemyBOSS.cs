@@ -483,26 +483,26 @@ public class TeleportEnemyBOSS : MonoBehaviour {
     }
 
     /// <summary>
-    /// The side whose ray goes farther before hitting wins. A ray that hits nothing has distance 0,
+    /// The side whose ray goes farther before hitting wins. A ray that hits nothing goes farthest,
     /// and on a tie the previous direction stays.
     /// </summary>
     private void ChoseDir() {
         if (!dirChosen) {
-            RaycastHit2D left = Physics2D.Raycast(rayPos.position, rayPos.right,
+            RaycastHit2D hitRight = Physics2D.Raycast(rayPos.position, rayPos.right,
                 Mathf.Infinity, layerMask);
 
-            RaycastHit2D right = Physics2D.Raycast(rayPos.position, -rayPos.right,
+            RaycastHit2D hitLeft = Physics2D.Raycast(rayPos.position, -rayPos.right,
                 Mathf.Infinity, layerMask);
 
             // A ray that hits nothing has all the room there is, not distance 0.
-            if (!left) left.distance = Mathf.Infinity;
-            if (!right) right.distance = Mathf.Infinity;
+            if (!hitRight) hitRight.distance = Mathf.Infinity;
+            if (!hitLeft) hitLeft.distance = Mathf.Infinity;
 
-            if (left.distance > right.distance) {
+            if (hitRight.distance > hitLeft.distance) {
                 avoidDir = 0;
             }
 
-            if (right.distance > left.distance) {
+            if (hitLeft.distance > hitRight.distance) {
                 avoidDir = 1;
             }
 
