@@ -221,8 +221,8 @@ public class AbilityManager : MonoBehaviour
 	{
 		if (player != null)
 		{
-			var temp = Instantiate(pulseBlast, player.transform.position, Quaternion.identity);
-			var temp1 = Instantiate(pulseBlastEffect, player.transform.position, Quaternion.identity);
+			Instantiate(pulseBlast, player.transform.position, Quaternion.identity);
+			Instantiate(pulseBlastEffect, player.transform.position, Quaternion.identity);
 		}
 	}
 }

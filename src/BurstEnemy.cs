@@ -280,7 +280,7 @@ public class BurstEnemy : MonoBehaviour
                 for (int i = 0; i < firstFirePoints.Length; i++)
                 {
                     Instantiate(burstEffect, transform.position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-                    GameObject burst = Instantiate(projectile, firstFirePoints[i].position, firstFirePoints[i].rotation);
+                    Instantiate(projectile, firstFirePoints[i].position, firstFirePoints[i].rotation);
                 }
             }
         }
@@ -304,7 +304,7 @@ public class BurstEnemy : MonoBehaviour
                     for (int i = 0; i < secondFirePoints.Length; i++)
                     {
                         Instantiate(burstEffect, transform.position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-                        GameObject burst = Instantiate(projectile, secondFirePoints[i].position, secondFirePoints[i].rotation);
+                        Instantiate(projectile, secondFirePoints[i].position, secondFirePoints[i].rotation);
                     }
                 }
             }
@@ -326,7 +326,7 @@ public class BurstEnemy : MonoBehaviour
             for (int t = 0; t < firePoints.Length; t++)
             {
                 Instantiate(burstEffect, transform.position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-                GameObject burst = Instantiate(projectile, firePoints[t].position, firePoints[t].rotation);
+                Instantiate(projectile, firePoints[t].position, firePoints[t].rotation);
             }
 
             // With burstRate 6 and 3 rounds, a burst lasts about 0.5 s.

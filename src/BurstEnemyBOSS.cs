@@ -324,7 +324,7 @@ public class BurstEnemyBOSS : MonoBehaviour
                         break;
                     }
                     Instantiate(burstEffect, transform.position + new Vector3(0f, 0f, .1f), Quaternion.identity); //muzzle flash
-                    GameObject clone = Instantiate(projectile, secondFirePoints[i].position, secondFirePoints[i].rotation); //create projectile and position it
+                    Instantiate(projectile, secondFirePoints[i].position, secondFirePoints[i].rotation); //create projectile and position it
 
                 }
             }
@@ -345,7 +345,7 @@ public class BurstEnemyBOSS : MonoBehaviour
                     break;
                 }
                 Instantiate(burstEffect, transform.position + new Vector3(0f, 0f, .1f), Quaternion.identity); //muzzle flash
-                GameObject clone = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation); //create projectile and position it
+                Instantiate(projectile, firePoints[i].position, firePoints[i].rotation); //create projectile and position it
 
             }
             if (switchingStates)

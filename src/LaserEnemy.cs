@@ -395,10 +395,8 @@ public class LaserEnemy : MonoBehaviour
                 }
             }
 
-            var colorMod = chargeGlow1.color;
-
             //Glow Charge colors
-            if (colorMod.a < 1f)
+            if (chargeGlow1.color.a < 1f)
             {
                 // Alpha rises by fireRate per second. At 0.1 it takes 10 seconds to reach 1, the
                 // same as the 1 / fireRate reload.

@@ -389,8 +389,7 @@ public class LaserEnemyBOSS : MonoBehaviour
         {
             if (switchingStates)
             {
-                float newLookSpeed = lookSpeed;
-                StopLaserTime(newLookSpeed);
+                StopLaserTime(lookSpeed);
                 // Returning here skips movement, glow charging and line fading for this step.
                 return;
             }

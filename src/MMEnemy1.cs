@@ -60,8 +60,7 @@ public class MMEnemy1 : MonoBehaviour
 	void FixedUpdate()
 	{
 		//Rotate the Enemy
-		Vector3 dir = target;
-		Vector3 diff = dir - transform.position;
+		Vector3 diff = target - transform.position;
 		float angle = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
 		var desiredPartRotation = Quaternion.Euler(0, 0, angle - 90f);
 		transform.rotation = Quaternion.Lerp(transform.rotation, desiredPartRotation, lookSpeed * Time.deltaTime);

@@ -92,8 +92,6 @@ public class MainMenuControl : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        MyTween tween = MyTween.tw;
-
         SaveManager.Instance.Load("save");
 
         SaveManager.Instance.Save("save");
@@ -191,8 +189,6 @@ public class MainMenuControl : MonoBehaviour
 
     public void UpdateMenu()
     {
-        MyTween tween = MyTween.tw;
-
         crystalsText.text = SaveManager.Instance.state.crystals.ToString();
     }
 

@@ -309,7 +309,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
                 }
 
                 Instantiate(shootEffect, firePoints[i].position + new Vector3(0f, 0f, 0.1f), Quaternion.identity);
-                GameObject projectileClone = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
+                Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             }
         }
     }
@@ -330,7 +330,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
                     break;
                 }
                 Instantiate(shootEffect, firePoints[j].position + new Vector3(0f, 0f, 0.1f), Quaternion.identity);
-                GameObject projectileClone = Instantiate(projectile, firePoints[j].position, firePoints[j].rotation);
+                Instantiate(projectile, firePoints[j].position, firePoints[j].rotation);
             }
 
             if (switchingStates)

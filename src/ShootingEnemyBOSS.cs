@@ -278,7 +278,7 @@ public class ShootingEnemyBOSS : MonoBehaviour
                     break;
                 }
                 Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, .1f), Quaternion.identity);
-                GameObject projInst = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
+                Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             }
         }
     }
@@ -295,7 +295,7 @@ public class ShootingEnemyBOSS : MonoBehaviour
                     break;
                 }
                 Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, .1f), Quaternion.identity);
-                GameObject projInst = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
+                Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             }
             if(switchingStates)
             {

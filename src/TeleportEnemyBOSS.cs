@@ -453,7 +453,7 @@ public class TeleportEnemyBOSS : MonoBehaviour {
 
         for (int i = 0; i < firePoints.Count; i++) {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-            GameObject bullet = Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            Instantiate(p, firePoints[i].position, firePoints[i].rotation);
 
             // The check comes after a bullet is fired, so during a phase switch at most one fire
             // point shoots.
