@@ -158,7 +158,7 @@ public class SeekshotEnemy : MonoBehaviour
 
         // Atan2 gives the angle from +X. Subtracting 90 turns it so that local up, which the
         // thrust and the obstacle ray use, points along dir.
-        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * (180 / Mathf.PI));
+        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
         Quaternion lookPos = Quaternion.Euler(0, 0, rayAngle - 90);
         // Eases the turn. With lookSpeed 8 and a 0.02 s step, each step covers 16% of the
         // remaining angle.

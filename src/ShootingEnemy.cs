@@ -156,7 +156,7 @@ public class ShootingEnemy : MonoBehaviour
 
         // The angle is measured from +X. Subtracting 90 aims local up, which the thrust and the
         // obstacle ray use, along dir.
-        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * (180 / Mathf.PI));
+        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
         Quaternion lookPos = Quaternion.Euler(0, 0, rayAngle - 90);
         // Eases the turn. With lookSpeed 8 and a 0.02 s step, each step closes 16% of the
         // remaining angle.

@@ -220,7 +220,7 @@ public class ShootingEnemyBOSS : MonoBehaviour
         Vector3 lookDir = playerPos - transform.position;
         // The angle is taken from the +x axis, and the -90 below turns it so that the sprite's up
         // axis points at the player.
-        float rotationAngle = Mathf.Atan2(lookDir.y, lookDir.x) * (180 / Mathf.PI);
+        float rotationAngle = Mathf.Atan2(lookDir.y, lookDir.x) * Mathf.Rad2Deg;
         Quaternion rot = Quaternion.Euler(0, 0, rotationAngle - 90);
         transform.rotation = Quaternion.Lerp(transform.rotation, rot, lookSpeed * Time.deltaTime);
 
