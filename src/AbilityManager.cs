@@ -63,12 +63,12 @@ public class AbilityManager : MonoBehaviour
 			Time.timeScale += 0.5f * Time.unscaledDeltaTime;
 			Time.timeScale = Mathf.Clamp(Time.timeScale, 0f, 1f);
 
-			masterMixer.GetFloat("MASTERPITCH", out float fetch);
-			newPitch = fetch = fetch + 0.5f * Time.unscaledDeltaTime;
+			masterMixer.GetFloat("MASTERPITCH", out float pitch);
+			newPitch = pitch = pitch + 0.5f * Time.unscaledDeltaTime;
 
 
 			newPitch = Mathf.Clamp(newPitch, 0.25f, 100f);
-			masterMixer.SetFloat("MASTERPITCH", Mathf.Lerp(fetch, newPitch, 1f * Time.unscaledDeltaTime));
+			masterMixer.SetFloat("MASTERPITCH", Mathf.Lerp(pitch, newPitch, 1f * Time.unscaledDeltaTime));
 
 
 			// Exact equality works because the clamp pins the value to 1.

@@ -74,8 +74,8 @@ public class EnemyDrop : MonoBehaviour
                 {
                     // Spawns between 1 and maxCrystalCount crystals, since the int upper bound is
                     // exclusive.
-                    int temp = Random.Range(1, maxCrystalCount + 1);
-                    for (int i = 0; i < temp; i++)
+                    int crystalCount = Random.Range(1, maxCrystalCount + 1);
+                    for (int i = 0; i < crystalCount; i++)
                     {
                         var drop = Instantiate(crystal, transform.position + new Vector3(Random.Range(-0.2f, 0.2f), Random.Range(-0.2f, 0.2f), 0), Quaternion.identity);
                         drop.transform.Rotate(0, 0, Random.Range(0f, 360f));
@@ -117,14 +117,14 @@ public class EnemyDrop : MonoBehaviour
 
                 if (randPower <= 0.01 * percentChangeForPower)
                 {
-                    int temp;
+                    int powerGain;
                     if (!fixedPowerDrop)
                     {
-                        temp = Random.Range(1, maxPowerCount + 1);
+                        powerGain = Random.Range(1, maxPowerCount + 1);
                     }
                     else
                     {
-                        temp = maxPowerCount;
+                        powerGain = maxPowerCount;
                     }
                     // With offensive skill 4, power is gained even while an ability runs; without
                     // it, none is gained during an ability.
@@ -133,22 +133,22 @@ public class EnemyDrop : MonoBehaviour
                         if (SaveManager.Instance.IsOffensiveSkillUnlocked(0))
                         {
                             // Offensive skill 0 adds 25 percent rounded up, e.g. 2 becomes 3.
-                            temp = Mathf.CeilToInt(temp * 1.25f);
+                            powerGain = Mathf.CeilToInt(powerGain * 1.25f);
                         }
-                        player.power += temp;
+                        player.power += powerGain;
                     } else if(!abilityManager.abilityActive)
                     {
                         if (SaveManager.Instance.IsOffensiveSkillUnlocked(0))
                         {
-                            temp = Mathf.CeilToInt(temp * 1.25f);
+                            powerGain = Mathf.CeilToInt(powerGain * 1.25f);
                         }
-                        player.power += temp;
+                        player.power += powerGain;
                     }
                 }
             }
             // The text appears even when the XP roll fails, then showing +0xp.
-            Text obj = Instantiate(xpText, transform.position, Quaternion.identity);
-            obj.text = "+" + xpEarned.ToString() + "xp";
+            Text xpLabel = Instantiate(xpText, transform.position, Quaternion.identity);
+            xpLabel.text = "+" + xpEarned.ToString() + "xp";
         }
     }
 }

@@ -113,11 +113,11 @@ public class PlayerController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StageInfo currentStageIf = FindObjectOfType<StageInfo>();
+        StageInfo stageInfo = FindObjectOfType<StageInfo>();
 
         // Writes a fixed loadout and neutral multipliers to the "tutorial" slot and reloads it, so
         // the rest of Start reads them the same way as a normal save.
-        if (currentStageIf.isTutorialStage) 
+        if (stageInfo.isTutorialStage) 
         {
             //did this to avoid the tutorial mode from crashing due to no save registered.
             SaveManager.Instance.Load("tutorial");

@@ -91,11 +91,11 @@ public class SceneFader : MonoBehaviour
         loadingGraphics.SetActive(true);
         // The shown number is one past the stored instance, while LoadMenu shows the stored value
         // itself.
-        int stageInt = SaveManager.Instance.state.playerInstance + 1;
+        int stageInstance = SaveManager.Instance.state.playerInstance + 1;
 
         if (newScene != "Tutorial Stage")
         {
-            loadingInstanceNumber.text = "加载中 #" + stageInt;
+            loadingInstanceNumber.text = "加载中 #" + stageInstance;
         }
         else
         {

@@ -51,8 +51,8 @@ public class TeleportEnemy : MonoBehaviour
    private bool refreshing = true;
    private bool teleporting = false;
    private bool readyToTp = false;
-   private int txm;
-   private int tym;
+   private int xSign;
+   private int ySign;
    private Vector3 lastPlayerPos;
    private int avoidDir;
    private bool dirChosen;
@@ -116,9 +116,9 @@ public class TeleportEnemy : MonoBehaviour
     {
         // Picks a point within x in [-22, 22] and y in [-4.5, 4.5] for menu enemies to drift
         // toward.
-        float rnd1 = Random.Range(-22f, 22f);
-        float rnd2 = Random.Range(-4.5f, 4.5f);
-        targetPos = new Vector3(rnd1, rnd2, 0);
+        float randX = Random.Range(-22f, 22f);
+        float randY = Random.Range(-4.5f, 4.5f);
+        targetPos = new Vector3(randX, randY, 0);
         targetUpdateRate = Random.Range(1f, 3f);
     }
 
@@ -297,28 +297,28 @@ public class TeleportEnemy : MonoBehaviour
       {
             // Each axis gets a random sign of +1 or -1, placing the target in one of four
             // quadrants around the player.
-            int txmr = Random.Range(0, 2);
-         int tymr = Random.Range(0, 2);
+            int xSignRoll = Random.Range(0, 2);
+         int ySignRoll = Random.Range(0, 2);
 
-         switch(txmr)
+         switch(xSignRoll)
          {
             case 0:
-            txm = 1;
+            xSign = 1;
             break;
 
             case 1:
-            txm = -1;
+            xSign = -1;
             break;
          }
 
-         switch(tymr)
+         switch(ySignRoll)
          {
             case 0:
-            tym = 1;
+            ySign = 1;
             break;
 
             case 1:
-            tym = -1;
+            ySign = -1;
             break;
          }
 
@@ -333,9 +333,9 @@ public class TeleportEnemy : MonoBehaviour
          // x offset is 0.5 to 1 times the distance; y uses -0.5 to 1, so it can land on the
          // opposite side on y.
          if(!chaseEnemy)
-             tpPos = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1) * patrolDistance * txm, lastPlayerPos.y + Random.Range(-0.5f, 1) * patrolDistance * tym, 0);
+             tpPos = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1) * patrolDistance * xSign, lastPlayerPos.y + Random.Range(-0.5f, 1) * patrolDistance * ySign, 0);
             else
-             tpPos = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1) * chargeDistance * txm, lastPlayerPos.y + Random.Range(-0.5f, 1) * chargeDistance * tym, 0);
+             tpPos = new Vector3(lastPlayerPos.x + Random.Range(0.5f, 1) * chargeDistance * xSign, lastPlayerPos.y + Random.Range(-0.5f, 1) * chargeDistance * ySign, 0);
 
          // A blocked spot is dropped; readyToTp stays true and HandleTp tries a new spot 0.05 s
          // later.
@@ -400,14 +400,14 @@ public class TeleportEnemy : MonoBehaviour
       return true;
    }
 
-   void ShootPlayer(GameObject p)
+   void ShootPlayer(GameObject projectile)
    {
       shootSound.Play();
 
       for (int i = 0; i < firePoints.Length; i++)
       {
          Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-            GameObject shot = Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            GameObject shot = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
             shot.GetComponent<EnemyProjectile>().damage = enemyControl.bulletDamage;
       }
    }

@@ -68,8 +68,8 @@ public class TeleportEnemyBOSS : MonoBehaviour {
     private bool reloading = true;
     private bool switchingStates;
 
-    private int txm;
-    private int tym;
+    private int xSign;
+    private int ySign;
     private Vector3 lastPlayerPos;
 
     private int currentStateIndex = 999;
@@ -351,28 +351,28 @@ public class TeleportEnemyBOSS : MonoBehaviour {
 
     private void Teleport() {
         if (!teleporting) {
-            // txm and tym are each set to +1 or -1 at random, which picks the quadrant around the
+            // xSign and ySign are each set to +1 or -1 at random, which picks the quadrant around the
             // player.
-            int xOrY = Random.Range(0, 2);
-            int positiveOrNegative = Random.Range(0, 2);
+            int xSignRoll = Random.Range(0, 2);
+            int ySignRoll = Random.Range(0, 2);
 
-            switch (xOrY) {
+            switch (xSignRoll) {
                 case 0:
-                    txm = 1;
+                    xSign = 1;
                     break;
 
                 case 1:
-                    txm = -1;
+                    xSign = -1;
                     break;
             }
 
-            switch (positiveOrNegative) {
+            switch (ySignRoll) {
                 case 0:
-                    tym = 1;
+                    ySign = 1;
                     break;
 
                 case 1:
-                    tym = -1;
+                    ySign = -1;
                     break;
             }
 
@@ -387,13 +387,13 @@ public class TeleportEnemyBOSS : MonoBehaviour {
                 // it, so it may even cross to the other side. Example: distance 4 gives |dx| in
                 // 2-4 and dy in -2 to 4, times the sign.
                 teleportTo = new Vector3(
-                    lastPlayerPos.x + Random.Range(0.5f, 1f) * patrolDistance * txm,
-                    lastPlayerPos.y + Random.Range(-.5f, 1f) * patrolDistance * tym,
+                    lastPlayerPos.x + Random.Range(0.5f, 1f) * patrolDistance * xSign,
+                    lastPlayerPos.y + Random.Range(-.5f, 1f) * patrolDistance * ySign,
                     0);
             } else {
                 teleportTo = new Vector3(
-                    lastPlayerPos.x + Random.Range(0.5f, 1f) * chargeDistance * txm,
-                    lastPlayerPos.y + Random.Range(-.5f, 1f) * chargeDistance * tym,
+                    lastPlayerPos.x + Random.Range(0.5f, 1f) * chargeDistance * xSign,
+                    lastPlayerPos.y + Random.Range(-.5f, 1f) * chargeDistance * ySign,
                     0);
             }
 
@@ -448,12 +448,12 @@ public class TeleportEnemyBOSS : MonoBehaviour {
         return true;
     }
 
-    private void ShootPlayer(GameObject p) {
+    private void ShootPlayer(GameObject projectile) {
         shootSound.Play();
 
         for (int i = 0; i < firePoints.Count; i++) {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
-            Instantiate(p, firePoints[i].position, firePoints[i].rotation);
+            Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
 
             // The check comes after a bullet is fired, so during a phase switch at most one fire
             // point shoots.

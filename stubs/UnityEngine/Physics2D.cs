@@ -259,8 +259,8 @@ namespace UnityEngine
         // True when the two boxes' projections on axis (nx, ny) overlap.
         static bool OverlapOn(ref Shape a, ref Shape b, float nx, float ny)
         {
-            float gap = Math.Abs((b.x - a.x) * nx + (b.y - a.y) * ny);
-            return gap <= Extent(ref a, nx, ny) + Extent(ref b, nx, ny);
+            float centreDistance = Math.Abs((b.x - a.x) * nx + (b.y - a.y) * ny);
+            return centreDistance <= Extent(ref a, nx, ny) + Extent(ref b, nx, ny);
         }
 
         static float Extent(ref Shape s, float nx, float ny)
