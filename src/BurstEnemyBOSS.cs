@@ -134,20 +134,20 @@ public class BurstEnemyBOSS : MonoBehaviour
         stateSwitchEffect.Play();
         switchingStates = true;
         // The enum order matches the bossStates index: DEFAULT 0, BURSTMODE 1, UNSHIELDEDMODE 2.
-        int currentState = 0;
+        int stateIndex = 0;
         if (attackState == AttackState.DEFAULT)
         {
-            currentState = 0;
+            stateIndex = 0;
         }
         else if (attackState == AttackState.BURSTMODE)
         {
-            currentState = 1;
+            stateIndex = 1;
         }
         else if (attackState == AttackState.UNSHIELDEDMODE)
         {
-            currentState = 2;
+            stateIndex = 2;
         }
-        shielded = bossStates[currentState].shielded;
+        shielded = bossStates[stateIndex].shielded;
         if (shielded)
         {
             shieldAnimator.SetBool("SHIELDED", true);
@@ -156,27 +156,27 @@ public class BurstEnemyBOSS : MonoBehaviour
         {
             shieldAnimator.SetBool("SHIELDED", false);
         }
-        burstFire = bossStates[currentState].burstFire;
+        burstFire = bossStates[stateIndex].burstFire;
         // With burstFire off, numberOfRounds and burstRate keep their previous values. FireBurst
         // only reads them when burstFire is on.
         if (burstFire)
         {
-            numberOfRounds = bossStates[currentState].numberOfRounds;
-            burstRate = bossStates[currentState].burstRate;
+            numberOfRounds = bossStates[stateIndex].numberOfRounds;
+            burstRate = bossStates[stateIndex].burstRate;
         }
-        moveForce = bossStates[currentState].moveForce;
-        maxVelocity = bossStates[currentState].maxVelocity;
-        patrolDistance = bossStates[currentState].patrolDistance;
-        fireRate = bossStates[currentState].fireRate;
-        lookSpeed = bossStates[currentState].lookSpeed;
-        projectile = bossStates[currentState].projectile;
+        moveForce = bossStates[stateIndex].moveForce;
+        maxVelocity = bossStates[stateIndex].maxVelocity;
+        patrolDistance = bossStates[stateIndex].patrolDistance;
+        fireRate = bossStates[stateIndex].fireRate;
+        lookSpeed = bossStates[stateIndex].lookSpeed;
+        projectile = bossStates[stateIndex].projectile;
         // Copying into a new list means edits to firstFirePoints never reach the BurstBossState
         // arrays.
-        firstFirePoints = bossStates[currentState].firstFirePoints.ToList(); //use multiple fire points even if we just have one
-        secondFirePoints = bossStates[currentState].secondFirePoints.ToList(); //use multiple fire points even if we just have one
+        firstFirePoints = bossStates[stateIndex].firstFirePoints.ToList(); //use multiple fire points even if we just have one
+        secondFirePoints = bossStates[stateIndex].secondFirePoints.ToList(); //use multiple fire points even if we just have one
         for(int i = 0; i < spriteRenderers.Length; ++i)
         {
-            spriteRenderers[i].sprite = bossStates[currentState].newSprite;
+            spriteRenderers[i].sprite = bossStates[stateIndex].newSprite;
         }
         // Firing waits until StateSwitch clears switchingStates, so there is a stateSwitchTime
         // pause after each switch.

@@ -287,10 +287,10 @@ public class ChargeEnemy : MonoBehaviour
         {
             Instantiate(shootEffect, firePoints[i].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
             GameObject bullet = Instantiate(projectile, firePoints[i].position, firePoints[i].rotation);
-            EnemyProjectile bulletP = bullet.GetComponent<EnemyProjectile>();
+            EnemyProjectile bulletScript = bullet.GetComponent<EnemyProjectile>();
             // Each bullet takes its damage from EnemyControl, so damage is set per enemy rather
             // than on the projectile prefab.
-            bulletP.damage = enemyControl.bulletDamage;
+            bulletScript.damage = enemyControl.bulletDamage;
         }
     }
 

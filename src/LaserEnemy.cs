@@ -310,31 +310,31 @@ public class LaserEnemy : MonoBehaviour
 
                 // The ray stops 0.218 short of laserRange. A hit only counts inside that shorter
                 // distance, while a miss draws the full laserRange.
-                var HitDetection = Physics2D.Raycast(firePoints[0].position, firePoints[0].up, laserRange - 0.218f, laserHitMask);
+                var rayHit1 = Physics2D.Raycast(firePoints[0].position, firePoints[0].up, laserRange - 0.218f, laserHitMask);
 
-                if (HitDetection)
+                if (rayHit1)
                 {
                     lineRenderer1.SetPosition(0, firePoints[0].position);
-                    lineRenderer1.SetPosition(1, HitDetection.point);
+                    lineRenderer1.SetPosition(1, rayHit1.point);
 
-                    HE.transform.position = HitDetection.point;
+                    HE.transform.position = rayHit1.point;
 
 
-                    if (HitDetection.collider.CompareTag("Player"))
+                    if (rayHit1.collider.CompareTag("Player"))
                     {
                         // Damage is applied on every physics step the beam touches the target, so
                         // damage per second grows with the fixed timestep rate.
-                        HitDetection.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
+                        rayHit1.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
                     }
-                    else if (HitDetection.collider.CompareTag("Explosive Barrel"))
+                    else if (rayHit1.collider.CompareTag("Explosive Barrel"))
                     {
                         // Barrels take bulletDamage / 60 per step and blocks twice that. With
                         // bulletDamage 60, a barrel takes 1 and a block 2 per step.
-                        HitDetection.collider.GetComponent<ExplosiveBarrel>().TakeDamage(enemyControl.bulletDamage / 60);
+                        rayHit1.collider.GetComponent<ExplosiveBarrel>().TakeDamage(enemyControl.bulletDamage / 60);
                     }
-                    else if (HitDetection.collider.CompareTag("Destroyable Block"))
+                    else if (rayHit1.collider.CompareTag("Destroyable Block"))
                     {
-                        HitDetection.collider.GetComponent<DestroyableBlock>().TakeDamage(enemyControl.bulletDamage / 60 * 2);
+                        rayHit1.collider.GetComponent<DestroyableBlock>().TakeDamage(enemyControl.bulletDamage / 60 * 2);
                     }
 
                 }
@@ -356,28 +356,28 @@ public class LaserEnemy : MonoBehaviour
                     
                     SE2.transform.position = firePoints[1].position + new Vector3(0, 0, 0.1f);
 
-                    var HitDetection2 = Physics2D.Raycast(firePoints[1].position, firePoints[1].up, laserRange - 0.218f, laserHitMask);
+                    var rayHit2 = Physics2D.Raycast(firePoints[1].position, firePoints[1].up, laserRange - 0.218f, laserHitMask);
 
-                    if (HitDetection2)
+                    if (rayHit2)
                     {
                         lineRenderer2.SetPosition(0, firePoints[1].position);
-                        lineRenderer2.SetPosition(1, HitDetection2.point);
+                        lineRenderer2.SetPosition(1, rayHit2.point);
 
-                        HE2.transform.position = HitDetection2.point;
+                        HE2.transform.position = rayHit2.point;
 
-                        if (HitDetection2.collider != null)
+                        if (rayHit2.collider != null)
                         {
-                            if (HitDetection2.collider.CompareTag("Player"))
+                            if (rayHit2.collider.CompareTag("Player"))
                             {
-                                HitDetection2.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
+                                rayHit2.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
                             }
-                            else if (HitDetection2.collider.CompareTag("Explosive Barrel"))
+                            else if (rayHit2.collider.CompareTag("Explosive Barrel"))
                             {
-                                HitDetection2.collider.GetComponent<ExplosiveBarrel>().TakeDamage(enemyControl.bulletDamage / 60);
+                                rayHit2.collider.GetComponent<ExplosiveBarrel>().TakeDamage(enemyControl.bulletDamage / 60);
                             }
-                            else if (HitDetection2.collider.CompareTag("Destroyable Block"))
+                            else if (rayHit2.collider.CompareTag("Destroyable Block"))
                             {
-                                HitDetection2.collider.GetComponent<DestroyableBlock>().TakeDamage(enemyControl.bulletDamage / 60 * 2);
+                                rayHit2.collider.GetComponent<DestroyableBlock>().TakeDamage(enemyControl.bulletDamage / 60 * 2);
                             }
                         }
                     }
@@ -548,16 +548,16 @@ public class LaserEnemy : MonoBehaviour
         SE = Instantiate(shootEffect, firePoints[0].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
 
         //Instantiate a bullet and make it shoot out
-        var HitDetection = Physics2D.Raycast(firePoints[0].position, firePoints[0].up, laserRange - 0.218f, laserHitMask);
+        var rayHit1 = Physics2D.Raycast(firePoints[0].position, firePoints[0].up, laserRange - 0.218f, laserHitMask);
 
-        if (HitDetection)
+        if (rayHit1)
         {
             lineRenderer1.SetPosition(0, firePoints[0].position);
-            lineRenderer1.SetPosition(1, HitDetection.point);
+            lineRenderer1.SetPosition(1, rayHit1.point);
 
             // HE, SE, HE2 and SE2 are created here and moved every step in FixedUpdate. They are
             // destroyed only through FX.Destroy at the beam's end or on stun.
-            HE = Instantiate(hitEffect, HitDetection.point, Quaternion.identity);
+            HE = Instantiate(hitEffect, rayHit1.point, Quaternion.identity);
         }
         else
         {
@@ -572,14 +572,14 @@ public class LaserEnemy : MonoBehaviour
         {
             SE2 = Instantiate(shootEffect, firePoints[1].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
 
-            var HitDetection2 = Physics2D.Raycast(firePoints[1].position, firePoints[1].up, laserRange - 0.218f, laserHitMask);
+            var rayHit2 = Physics2D.Raycast(firePoints[1].position, firePoints[1].up, laserRange - 0.218f, laserHitMask);
 
-            if (HitDetection2)
+            if (rayHit2)
             {
                 lineRenderer2.SetPosition(0, firePoints[1].position);
-                lineRenderer2.SetPosition(1, HitDetection2.point);
+                lineRenderer2.SetPosition(1, rayHit2.point);
 
-                HE2 = Instantiate(hitEffect, HitDetection2.point, Quaternion.identity);
+                HE2 = Instantiate(hitEffect, rayHit2.point, Quaternion.identity);
             }
             else
             {

@@ -346,14 +346,12 @@ public class WaveSpawner : MonoBehaviour
 
         //Enemy List and count List for Controlled Wave
         SpawnList[] spawnList = waves[currentControlledWave].spawnList;
-        // This local list shadows the enemies field; the field is reached through this.enemies
-        // further down.
-        var enemies = new System.Collections.Generic.List<GameObject>();
+        var waveEnemies = new System.Collections.Generic.List<GameObject>();
 
         //Set up enemy list
         for (int i = 0; i < spawnList.Length; i++)
         {
-            enemies.Add(spawnList[i].enemy);
+            waveEnemies.Add(spawnList[i].enemy);
         }
 
         //Set up count of each enemy as it spawns
@@ -386,9 +384,9 @@ public class WaveSpawner : MonoBehaviour
             {
                 for (int i = 0; i < enemyLevels[level].enemies.Length; i++)
                 {
-                    if (!this.enemies.Contains(enemyLevels[level].enemies[i]))
+                    if (!enemies.Contains(enemyLevels[level].enemies[i]))
                     {
-                        this.enemies.Add(enemyLevels[level].enemies[i]);
+                        enemies.Add(enemyLevels[level].enemies[i]);
                     }
                 }
             }
@@ -427,7 +425,7 @@ public class WaveSpawner : MonoBehaviour
             useMultiplier = true;
         }
 
-        StartCoroutine(SpawnControlledEnemies(enemies.Count, enemies, enemyCounts, newTBS));
+        StartCoroutine(SpawnControlledEnemies(waveEnemies.Count, waveEnemies, enemyCounts, newTBS));
 
         yield break;
     }
@@ -572,7 +570,7 @@ public class WaveSpawner : MonoBehaviour
 
     #region Controlled Wave Spawner
 
-    private IEnumerator SpawnControlledEnemies(int numberOfEnemies, System.Collections.Generic.List<GameObject> enemies, System.Collections.Generic.List<int> enemyCounts, float tbs)
+    private IEnumerator SpawnControlledEnemies(int numberOfEnemies, System.Collections.Generic.List<GameObject> waveEnemies, System.Collections.Generic.List<int> enemyCounts, float tbs)
     {
         // Walks the spawn list in order: j counts copies of entry i, and after the last copy j
         // resets to -1 so the increment starts entry i + 1 at 0. An entry with count 0 stops the
@@ -594,7 +592,7 @@ public class WaveSpawner : MonoBehaviour
 
             Transform _sp = spawnPoints[Random.Range(0, spawnPoints.Length)];
 
-            var enemy = Instantiate(enemies[i], _sp.position, Quaternion.identity);
+            var enemy = Instantiate(waveEnemies[i], _sp.position, Quaternion.identity);
             spawnedEnemies.Add(enemy);
 
             if (j == enemyCounts[i] -1)
