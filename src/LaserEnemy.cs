@@ -547,7 +547,7 @@ public class LaserEnemy : MonoBehaviour
         //FX:
         SE = Instantiate(shootEffect, firePoints[0].position + new Vector3(0, 0, 0.1f), Quaternion.identity);
 
-        //Instantiate a bullet and make it shoot out
+        //Cast the laser beam
         var rayHit1 = Physics2D.Raycast(firePoints[0].position, firePoints[0].up, laserRange - 0.218f, laserHitMask);
 
         if (rayHit1)

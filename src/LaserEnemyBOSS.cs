@@ -274,7 +274,7 @@ public class LaserEnemyBOSS : MonoBehaviour
                 lineRenderer1.endWidth = lineRenderer1.startWidth;
             }
 
-            //When equal or below 0, set to 0 and turn off.
+            //When below 0, set to 0 and turn off.
             if (lineRenderer1.startWidth < 0)
             {
                 lineRenderer1.startWidth = 0;
@@ -297,7 +297,7 @@ public class LaserEnemyBOSS : MonoBehaviour
                 lineRenderer2.endWidth = lineRenderer2.startWidth;
             }
 
-            //When equal or below 0, set to 0 and turn off.
+            //When below 0, set to 0 and turn off.
             if (lineRenderer2.startWidth < 0)
             {
                 lineRenderer2.startWidth = 0;
@@ -545,7 +545,7 @@ public class LaserEnemyBOSS : MonoBehaviour
                 lineRenderer1.endWidth = lineRenderer1.startWidth;
             }
 
-            //When equal or below 0, set to 0 and turn off.
+            //When below 0, set to 0 and turn off.
             if (lineRenderer1.startWidth < 0)
             {
                 // Stepping past zero snaps the width to 0 and hides the renderer, so width never
@@ -568,7 +568,7 @@ public class LaserEnemyBOSS : MonoBehaviour
                 lineRenderer2.endWidth = lineRenderer2.startWidth;
             }
 
-            //When equal or below 0, set to 0 and turn off.
+            //When below 0, set to 0 and turn off.
             if (lineRenderer2.startWidth < 0)
             {
                 lineRenderer2.startWidth = 0;

@@ -298,8 +298,6 @@ public class SeekshotEnemyBOSS : MonoBehaviour
             shootSound.Play();
 
             //simple for function that allows multiple projectiles to be shot from a single turret.
-            //if there are more fire points in the inspector this will happen but only foe this
-            //particular function.
             for (int i = 0; i < firePoints.Count; i++)
             {
                 //this bool is for balance

@@ -183,7 +183,6 @@ public class TeleportEnemy : MonoBehaviour
     }
  
     private void FixedUpdate() {
-      // Stays zero when there is neither a player nor a menu target.
       Vector3 vectorToTarget = new Vector3();
 
       if(player != null)

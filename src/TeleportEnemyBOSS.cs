@@ -322,7 +322,6 @@ public class TeleportEnemyBOSS : MonoBehaviour {
             }
         }
 
-        //Moves toward the player slowly if they are withing the patrol distance
         if (vectorToTarget.magnitude <= patrolDistance && lineOfSight && !chaseEnemy) {
             // Inside patrolDistance with sight, the enemy drifts backward at a third of moveForce;
             // otherwise it thrusts forward at full moveForce.

@@ -38,7 +38,7 @@ public class TurretManager : MonoBehaviour
         player = FindObjectOfType<PlayerController>();
 
 		//Sets the currentTower that will be spawned by each turretbox
-        //Chooses specific tower if it's the tutorial level, every level after the tutorial will always have the default tower
+        //The tutorial level always has the default tower, every other level the equipped tower
         if (isTutorial == false)
         {
             // The equipped index must be inside the towers array, or this throws before any crate

@@ -370,7 +370,7 @@ public class WaveSpawner : MonoBehaviour
             newTBS = Mathf.Clamp(timeBetweenSpawns * Mathf.Pow(spawnTimeMultiplier, waveIndex), 0.25f, timeBetweenSpawns);
         }
 
-        //Spawn rate of light enemies ramps up after set waves
+        //Enemy difficulty ramps up after set waves
         if (waveIndex + 1 >= waveToBeginIncreasingEnemytDifficulty)
         {
             // With a start wave of 1 and 0.05 per wave, wave 11 gives a multiplier of 1.5.
@@ -447,7 +447,7 @@ public class WaveSpawner : MonoBehaviour
             newTBS = Mathf.Clamp(timeBetweenSpawns * Mathf.Pow(spawnTimeMultiplier, waveIndex), 0.25f, timeBetweenSpawns);
         }
 
-        //Spawn rate of light enemies ramps up after set waves
+        //Enemy difficulty ramps up after set waves
         if (waveIndex + 1 >= waveToBeginIncreasingEnemytDifficulty)
         {
             SaveManager.Instance.state.enemyDifficultyMult = 1 + ((waveIndex + 1) - waveToBeginIncreasingEnemytDifficulty) * difficultyIncreasePerWave;
@@ -582,7 +582,7 @@ public class WaveSpawner : MonoBehaviour
                 yield return new WaitUntil(CanSpawnEnemies);
             }
 
-            //Increase spawn rate of light enemies after set waves
+            //Increase enemy difficulty after set waves
             if (nextWave + 1 >= waveToBeginIncreasingEnemytDifficulty)
             {
                 // Recomputes the multiplier each spawn at difficultyIncreasePerWave per wave past the
