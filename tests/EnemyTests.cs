@@ -14,12 +14,12 @@ public class EnemyTests : SceneTest
 
     PlayerController Fight()
     {
-        return pc = StageJobsTests.Fight();
+        return pc = CombatTests.Fight();
     }
 
     static GameObject Spawn(GameObject prefab, float x, float y, float angle = 0f)
     {
-        return StageJobsTests.Spawn(prefab, x, y, angle);
+        return CombatTests.Spawn(prefab, x, y, angle);
     }
 
     // The enemy shots that appear over the given time.
@@ -54,9 +54,9 @@ public class EnemyTests : SceneTest
         var control = enemy.GetComponent<EnemyControl>();
         int xp = Save.experience, gold = pc.gold, xpCount = drop.XPCount, goldCount = drop.goldCount;
         float power = pc.power, health = control.health;
-        Assert.True(StageJobsTests.ShootUntil(() => enemy, () => control.health < health, 3f));
+        Assert.True(CombatTests.ShootUntil(() => enemy, () => control.health < health, 3f));
         Assert.Equal(health - 20f, control.health);
-        Assert.True(StageJobsTests.ShootDead(enemy, 5f));
+        Assert.True(CombatTests.ShootDead(enemy, 5f));
         Assert.Equal((1, 1), (Find<GameOverMenu>().enemiesKilled, Save.currentKillStreak));
         Assert.Equal((xp + xpCount, gold + goldCount), (Save.experience, pc.gold));
         Assert.InRange(pc.power - power, 1f, drop.maxPowerCount);
@@ -192,7 +192,7 @@ public class EnemyTests : SceneTest
         var control = boss.GetComponent<EnemyControl>();
         Host.Seconds(unshielded ? 2.1f : 0.1f);
         Assert.Equal(unshielded, !ai.shielded);
-        StageJobsTests.ShootDead(boss, 0.9f);
+        CombatTests.ShootDead(boss, 0.9f);
         Assert.Equal(unshielded || skill11, control.health < 700f);
         Assert.Equal(skill11, shield.health < 300f);
     }
@@ -205,12 +205,12 @@ public class EnemyTests : SceneTest
     [InlineData(4)]
     public void StunningShotStopsTheEnemyFiringForItsStunTime(int weapon)
     {
-        MenuJobsTests.Saved(s => { s.offensiveSkills = 1 << 10; s.damageMult = 0.01f; s.equipedWeaponFirstIndex = weapon; });
+        MenuTests.Saved(s => { s.offensiveSkills = 1 << 10; s.damageMult = 0.01f; s.equipedWeaponFirstIndex = weapon; });
         Fight().health = 10000f;
         var enemy = Spawn(EnemyPrefabs.Enemies()[0], 0f, 4f);
         var control = enemy.GetComponent<EnemyControl>();
         var trail = enemy.GetComponent<ShootingEnemy>().trails[0];
-        Assert.True(StageJobsTests.ShootUntil(() => enemy, () => control.stunned, 10f));
+        Assert.True(CombatTests.ShootUntil(() => enemy, () => control.stunned, 10f));
         pc.fireStick.ReleaseTouch();
         Host.Frame();
         Assert.False(trail.emitting);
@@ -231,7 +231,7 @@ public class EnemyTests : SceneTest
     [InlineData(0, 1 << 4, true, 3, 1f, 2f)]
     public void KillPaysXpByDifficultyAndMultiplierAndGoldAndPowerBySkill(int defensive, int offensive, bool ability, int gold, float minPower, float maxPower)
     {
-        MenuJobsTests.Saved(s => { s.defensiveSkills = defensive; s.offensiveSkills = offensive; s.damageMult = 5f; });
+        MenuTests.Saved(s => { s.defensiveSkills = defensive; s.offensiveSkills = offensive; s.damageMult = 5f; });
         Fight();
         Save.enemyDifficultyMult = 1.5f;
         Save.currentKillStreak = 25;
@@ -243,7 +243,7 @@ public class EnemyTests : SceneTest
         }
         var enemy = Spawn(EnemyPrefabs.Enemies()[0], 0f, 3f);
         float power = 0f;
-        Assert.True(StageJobsTests.ShootUntil(() => enemy, () =>
+        Assert.True(CombatTests.ShootUntil(() => enemy, () =>
         {
             if (!enemy)
                 return true;

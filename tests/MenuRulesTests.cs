@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules and error paths that the menu jobs rest on.
+/// The rules and error paths that the menus rest on.
 /// </summary>
 public class MenuRulesTests : SceneTest
 {
@@ -13,7 +13,7 @@ public class MenuRulesTests : SceneTest
         SaveManager.CurrentlySelectedStageLetterIndex = 0;
     }
 
-    static void Saved(System.Action<SaveState> set) => MenuJobsTests.Saved(set);
+    static void Saved(System.Action<SaveState> set) => MenuTests.Saved(set);
 
     // ---------------------------------------------------------------- save and levelling
 
@@ -324,7 +324,7 @@ public class MenuRulesTests : SceneTest
         Load("Main Menu");
         Find<MainMenuControl>().ShipSetup();
         var panel = Find<SelectedWeaponsPanel>();
-        MenuJobsTests.Drag(panel.firstWeaponSlot.item, panel.secondWeaponSlot);
+        MenuTests.Drag(panel.firstWeaponSlot.item, panel.secondWeaponSlot);
         Assert.Equal((panel.weaponItems[0].gameObject, null), (panel.firstWeaponSlot.item, panel.secondWeaponSlot.item));
         Assert.Equal((0, 999, 999), (Save.equipedWeaponFirstIndex, Save.equipedWeaponSecondIndex, Save.equipedWeaponThirdIndex));
 
@@ -332,7 +332,7 @@ public class MenuRulesTests : SceneTest
         var log = new System.IO.StringWriter();
         var console = System.Console.Out;
         System.Console.SetOut(log);
-        MenuJobsTests.EnterStage("Stage 1");
+        MenuTests.EnterStage("Stage 1");
         Input.touchCount = 1;
         Find<PlayerController>().fireStick.SetTouch(Vector2.up);
         Host.Seconds(0.5f);

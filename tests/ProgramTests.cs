@@ -5,7 +5,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 1 across real launches: the start program run twice on one PlayerPrefs file goes on, the
+/// The save across real launches: the start program run twice on one PlayerPrefs file goes on, the
 /// second time, from the progress that the first run saved.
 /// </summary>
 public class ProgramTests
@@ -30,7 +30,7 @@ public class ProgramTests
     }
 
     [Fact]
-    public void Job01_ARelaunchGoesOnFromTheSavedProgress()
+    public void ARelaunchGoesOnFromTheSavedProgress()
     {
         string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
         var first = Launch(prefs);

@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The rules and branches that jobs 20 to 27 rest on: abilities, turrets, stage objects, pause,
-/// game over and the tutorial.
+/// The rules and branches that StageTests rest on: abilities, turrets, stage objects, pause, game
+/// over and the tutorial.
 /// </summary>
 public class StageRulesTests : SceneTest
 {
@@ -47,14 +47,14 @@ public class StageRulesTests : SceneTest
     [InlineData(3, 1, 18f)]
     public void VexDoublesTheDamageOfEachShot(int weapon, int shots, float damage)
     {
-        MenuJobsTests.Saved(s => { s.equipedWeaponFirstIndex = weapon; s.equipedAbilityIndex = 4; });
-        var player = StageJobsTests.Stage();
+        MenuTests.Saved(s => { s.equipedWeaponFirstIndex = weapon; s.equipedAbilityIndex = 4; });
+        var player = CombatTests.Stage();
         player.power = 80f;
         Host.Frame();
         Find<PlayerHud>().SpecialAbility();
         Input.touchCount = 1;
         player.fireStick.SetTouch(new Vector2(0.6f, 0.8f));
-        var fired = StageJobsTests.Fired(0.05f);
+        var fired = CombatTests.Fired(0.05f);
         Assert.Equal(shots, fired.Count);
         Assert.All(fired, shot => Assert.Equal(damage, shot.damage));
     }

@@ -5,9 +5,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 13 to 19, each played in "Stage 1" as a player would, then the rules they rest on.
+/// A stage's start, flying and shooting, waves, enemies, bosses, loot and the HUD, each played in
+/// "Stage 1" as a player would, then the rules they rest on.
 /// </summary>
-public class StageJobsTests : SceneTest
+public class CombatTests : SceneTest
 {
     internal static PlayerController Stage()
     {
@@ -75,9 +76,9 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job13_StageStartResetsTheRunAndBringsTheChosenShipAndLoadout()
+    public void StageStartResetsTheRunAndBringsTheChosenShipAndLoadout()
     {
-        MenuJobsTests.Saved(s =>
+        MenuTests.Saved(s =>
         {
             s.gamesBeforeAd = -1; s.xpEarned = 99; s.currentKillStreak = 7; s.weaponOwned = 0b10011;
             s.equipedShipIndex = 2; s.equipedTrailIndex = 1; s.playerHealth = 150f; s.speedMult = 1.5f; s.fireRateMult = 2f;
@@ -86,10 +87,10 @@ public class StageJobsTests : SceneTest
         Load("Main Menu");
         Find<MainMenuControl>().ShipSetup();
         var panel = Find<SelectedWeaponsPanel>();
-        MenuJobsTests.Drag(panel.weaponItems[4].gameObject, panel.firstWeaponSlot);
-        MenuJobsTests.Drag(panel.weaponItems[1].gameObject, panel.secondWeaponSlot);
+        MenuTests.Drag(panel.weaponItems[4].gameObject, panel.firstWeaponSlot);
+        MenuTests.Drag(panel.weaponItems[1].gameObject, panel.secondWeaponSlot);
         Find<MainMenuControl>().BTPMFromShipSetup();
-        MenuJobsTests.EnterStage("Stage 1");
+        MenuTests.EnterStage("Stage 1");
 
         var pc = Find<PlayerController>();
         Assert.Equal((0, 0, 0, 1, 1), (Save.gamesBeforeAd, Save.xpEarned, Save.currentKillStreak, Save.xpMultiplier, Save.playerInstance));
@@ -111,9 +112,9 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job14_SticksMoveTurnAndFireTheWeaponAtItsRateAndSwitchingChangesIt()
+    public void SticksMoveTurnAndFireTheWeaponAtItsRateAndSwitchingChangesIt()
     {
-        MenuJobsTests.Saved(s => s.equipedWeaponThirdIndex = 3);
+        MenuTests.Saved(s => s.equipedWeaponThirdIndex = 3);
         var pc = Stage();
         Input.touchCount = 1;
         pc.moveStick.SetTouch(new Vector2(1f, 0f));
@@ -131,7 +132,7 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job15_WaveCountsDownSpawnsFromItsLevelEndsWhenShotClearAndHeals()
+    public void WaveCountsDownSpawnsFromItsLevelEndsWhenShotClearAndHeals()
     {
         var pc = Stage();
         var ws = Find<WaveSpawner>();
@@ -161,7 +162,7 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job16_WaveEnemyComesOutOfThePlanetHurtsThePlayerAndIsShotDead()
+    public void WaveEnemyComesOutOfThePlanetHurtsThePlayerAndIsShotDead()
     {
         var pc = Stage();
         Assert.True(Host.RunUntil(() => NearestEnemy(), 12f));
@@ -174,7 +175,7 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job17_BossWaveBringsTheShootingBossWhichSwitchesToBurstSpread()
+    public void BossWaveBringsTheShootingBossWhichSwitchesToBurstSpread()
     {
         var pc = Stage();
         pc.immunityTime = 0.1f;
@@ -192,9 +193,9 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job18_KilledBossPaysXpGoldPowerAndDropsCrystalsThePlayerPicksUp()
+    public void KilledBossPaysXpGoldPowerAndDropsCrystalsThePlayerPicksUp()
     {
-        MenuJobsTests.Saved(s => s.damageMult = 5f);
+        MenuTests.Saved(s => s.damageMult = 5f);
         var pc = Fight();
         var boss = Spawn(Find<WaveSpawner>().enemyLevels[3].enemies[0], 0f, 5f); // the Shooting boss
         Assert.True(ShootDead(boss, 4f));
@@ -208,7 +209,7 @@ public class StageJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job19_HudShowsCountdownWaveTextHealthAndKillStreak()
+    public void HudShowsCountdownWaveTextHealthAndKillStreak()
     {
         var pc = Stage();
         var hud = Find<PlayerHud>();
@@ -240,7 +241,7 @@ public class StageJobsTests : SceneTest
     [InlineData(1, 0)]
     public void StageStartCountsGamesBeforeAnAdAlternately(int before, int after)
     {
-        MenuJobsTests.Saved(s => s.gamesBeforeAd = before);
+        MenuTests.Saved(s => s.gamesBeforeAd = before);
         Stage();
         Assert.Equal(after, Save.gamesBeforeAd);
     }
@@ -252,7 +253,7 @@ public class StageJobsTests : SceneTest
     [InlineData(false, true, 100f)]
     public void BulletsHurtLessWithDefensiveSkillZeroAndNotDuringImmunityOrCountdown(bool skill0, bool countdown, float health)
     {
-        MenuJobsTests.Saved(s => s.defensiveSkills = skill0 ? 1 : 0);
+        MenuTests.Saved(s => s.defensiveSkills = skill0 ? 1 : 0);
         var pc = countdown ? Stage() : Fight();
         Spawn(EnemyBullet(), 0f, 1.5f, 180f);
         Spawn(EnemyBullet(), 0.2f, 2.5f, 180f);
@@ -266,7 +267,7 @@ public class StageJobsTests : SceneTest
     [InlineData(true, 30, "x2")]
     public void HitEndsTheKillStreakAndItsMultiplierUnlessOffensiveSkillThreeSparesOne(bool skill3, int streak, string multiplier)
     {
-        MenuJobsTests.Saved(s => s.offensiveSkills = skill3 ? 1 << 3 : 0);
+        MenuTests.Saved(s => s.offensiveSkills = skill3 ? 1 << 3 : 0);
         var pc = Fight();
         pc.immunityTime = 0.1f;
         var hud = Find<PlayerHud>();
@@ -306,7 +307,7 @@ public class StageJobsTests : SceneTest
     [InlineData(1, 2, "1,2,0")]
     public void SwitchWeaponCyclesTheFilledSlots(int second, int third, string cycle)
     {
-        MenuJobsTests.Saved(s => { s.equipedWeaponSecondIndex = second; s.equipedWeaponThirdIndex = third; });
+        MenuTests.Saved(s => { s.equipedWeaponSecondIndex = second; s.equipedWeaponThirdIndex = third; });
         var pc = Stage();
         var hud = Find<PlayerHud>();
         Assert.Equal(cycle != "0,0,0", hud.weaponSwitchButton.activeSelf);
@@ -327,7 +328,7 @@ public class StageJobsTests : SceneTest
     [InlineData(0, 0.15f, -0.2f, 0)]
     public void FireStickTurnsTheShipAndFiresOutsideTheDeadZone(int weapon, float x, float y, int shots)
     {
-        MenuJobsTests.Saved(s => s.equipedWeaponFirstIndex = weapon);
+        MenuTests.Saved(s => s.equipedWeaponFirstIndex = weapon);
         var pc = Stage();
         Input.touchCount = 1;
         pc.fireStick.SetTouch(new Vector2(x, y));

@@ -5,12 +5,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Jobs 20 to 27, each played from its scene as a player would.
+/// Abilities, turrets, stage objects, pause, game over, the tutorial, music and the dev keys, each
+/// played from its scene as a player would.
 /// </summary>
-public class StageJobs2Tests : SceneTest
+public class StageTests : SceneTest
 {
     [Fact]
-    public void Job20_FullPowerBarRushesFireUntilPowerRunsOut()
+    public void FullPowerBarRushesFireUntilPowerRunsOut()
     {
         Load("Stage 1");
         var player = Find<PlayerController>();
@@ -31,7 +32,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job21_TurretBoughtAtCrateShootsAnEnemy()
+    public void TurretBoughtAtCrateShootsAnEnemy()
     {
         Load("Stage 1");
         var player = Find<PlayerController>();
@@ -58,7 +59,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job22_ShotBarrelExplodesAndShotBlockBreaks()
+    public void ShotBarrelExplodesAndShotBlockBreaks()
     {
         Load("Stage 1");
         var player = Find<PlayerController>();
@@ -79,7 +80,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job23_PauseStopsTimeAndLowersAudioResumeRestoresQuitEndsTheRun()
+    public void PauseStopsTimeAndLowersAudioResumeRestoresQuitEndsTheRun()
     {
         Load("Stage 1");
         var pause = Find<PauseMenu>();
@@ -105,7 +106,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job24_DeathShowsGameOverAndRetryAsksForTheAdAndReloadsTheStage()
+    public void DeathShowsGameOverAndRetryAsksForTheAdAndReloadsTheStage()
     {
         Load("Stage 1");
         var player = Find<PlayerController>();
@@ -134,7 +135,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job25_TutorialAdvancesOnKillsAbilityAndTurretAndLeavesTheMainSave()
+    public void TutorialAdvancesOnKillsAbilityAndTurretAndLeavesTheMainSave()
     {
         Load("Main Menu");
         Save.crystals = 1234;
@@ -188,7 +189,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job26_MusicPlaysEveryTrackOnceBeforeRepeatingAndGameOverStopsIt()
+    public void MusicPlaysEveryTrackOnceBeforeRepeatingAndGameOverStopsIt()
     {
         SceneManager.LoadScene("Stage 1");
         var music = Find<MusicManager>();
@@ -237,7 +238,7 @@ public class StageJobs2Tests : SceneTest
     }
 
     [Fact]
-    public void Job27_DevKeysChangeLevelAndCrystals()
+    public void DevKeysChangeLevelAndCrystals()
     {
         Load("Main Menu");
         int level = Save.level, crystals = Save.crystals;

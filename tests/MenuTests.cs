@@ -7,11 +7,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 12 and the weapon loadout, each run from the Main Menu as a player would.
+/// The save, levelling, the menus, store, ship setup, skill tree, weapon loadout, options, stage
+/// select, hints and menu scenery, each run from the Main Menu as a player would.
 /// </summary>
-public class MenuJobsTests : SceneTest
+public class MenuTests : SceneTest
 {
-    public MenuJobsTests()
+    public MenuTests()
     {
         SaveManager.CurrentlySelectedStageLetterIndex = 0;
     }
@@ -54,7 +55,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job01_SaveKeepsOneInstanceAndProgressSurvivesARestart()
+    public void SaveKeepsOneInstanceAndProgressSurvivesARestart()
     {
         Load("Main Menu");
         var save = SaveManager.Instance;
@@ -72,7 +73,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job02_ExperienceLevelsUpOneLevelAFrame()
+    public void ExperienceLevelsUpOneLevelAFrame()
     {
         Load("Main Menu");
         EnterStage("Stage 1");
@@ -84,7 +85,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job03_MainMenuShowsProgressSwitchesCanvasesAndSaves()
+    public void MainMenuShowsProgressSwitchesCanvasesAndSaves()
     {
         Saved(s => { s.level = 7; s.experience = 250; s.crystals = 42; });
         Load("Main Menu");
@@ -118,7 +119,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job04_SoundMutesAreKeptForTheNextStart()
+    public void SoundMutesAreKeptForTheNextStart()
     {
         Load("Main Menu");
         var menu = Find<MainMenuControl>();
@@ -136,7 +137,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job05_OptionsChangeTheSaveLabelsFrameRateAndResolution()
+    public void OptionsChangeTheSaveLabelsFrameRateAndResolution()
     {
         Load("Main Menu");
         var options = Find<OptionsMenu>();
@@ -162,7 +163,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job06_StageSelectShowsBestWavesAndFadesIntoTheStage()
+    public void StageSelectShowsBestWavesAndFadesIntoTheStage()
     {
         Saved(s => { s.bestWaves = new[] { 12, 0 }; s.playerInstance = 4; });
         Load("Main Menu");
@@ -186,7 +187,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job07_StoreBuysWithCrystalsAndCancelChangesNothing()
+    public void StoreBuysWithCrystalsAndCancelChangesNothing()
     {
         Saved(s => s.crystals = 300);
         Load("Main Menu");
@@ -213,7 +214,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job08_ShipSetupChangesTheSaveWithinItsLabels()
+    public void ShipSetupChangesTheSaveWithinItsLabels()
     {
         Saved(s => { s.level = 3; s.upgradePoints = 3; s.shipOwned = 0b101; s.abilityOwned = 0b11; s.towerOwned = 0b101; });
         Load("Main Menu");
@@ -249,7 +250,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job09_SkillTreeSpendsAndRefundsPointsAndOpensChildren()
+    public void SkillTreeSpendsAndRefundsPointsAndOpensChildren()
     {
         Saved(s => s.upgradePoints = 5);
         Load("Main Menu");
@@ -276,7 +277,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job10_WeaponLoadoutFollowsDragsAndShowsDps()
+    public void WeaponLoadoutFollowsDragsAndShowsDps()
     {
         Saved(s => s.weaponOwned = 0b11);
         Load("Main Menu");
@@ -304,7 +305,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job11_InfoPanelShowsTheItemAndTheIntroShowsOnce()
+    public void InfoPanelShowsTheItemAndTheIntroShowsOnce()
     {
         Load("Main Menu");
         var intro = Find<IntroTutorialCanvas>();
@@ -327,7 +328,7 @@ public class MenuJobsTests : SceneTest
     }
 
     [Fact]
-    public void Job12_MenuShipsMoveAndFightAndTheSceneryFollowsTheSave()
+    public void MenuShipsMoveAndFightAndTheSceneryFollowsTheSave()
     {
         Saved(s => { s.equipedShipIndex = 2; s.shipOwned = 0b101; });
         Load("Main Menu");
