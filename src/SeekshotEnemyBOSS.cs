@@ -229,9 +229,9 @@ public class SeekshotEnemyBOSS : MonoBehaviour
 
         //does a little trigonometry to make the enemy rotate towards the player at a set speed (lookSpeed)
         Vector3 difference = playerPos - transform.position;
-        // 57.29578 converts radians to degrees; subtracting 90 turns the sprite's local up axis
-        // toward the player, since Atan2 measures from the x axis.
-        float rotationZ = Mathf.Atan2(difference.y, difference.x) * 57.29578f;
+        // Subtracting 90 turns the sprite's local up axis toward the player, since Atan2 measures
+        // from the x axis.
+        float rotationZ = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         Quaternion rot = Quaternion.Euler(0f, 0f, rotationZ - 90);
         // lookSpeed * deltaTime is the lerp fraction per step; at 8 and a 0.02 s fixed step it
         // closes 16% of the remaining angle each step.

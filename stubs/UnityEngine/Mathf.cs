@@ -8,7 +8,7 @@ namespace UnityEngine
         public const float PI = MathF.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
+        public const float Rad2Deg = 1f / Deg2Rad;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
