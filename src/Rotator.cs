@@ -9,8 +9,8 @@ public class Rotator : MonoBehaviour {
 	private void Start() {
 		if(randomiseDirection) {
 			// The upper bound is exclusive, so this is 0 or 1, reversing the spin half the time.
-			int rd = Random.Range(0, 2);
-			if(rd == 0) {
+			int directionRoll = Random.Range(0, 2);
+			if(directionRoll == 0) {
 				speed *= -1f;
 			} else {
 				speed *= 1f;

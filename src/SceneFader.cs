@@ -117,8 +117,7 @@ public class SceneFader : MonoBehaviour
     {
         AsyncOperation operation = SceneManager.LoadSceneAsync(newScene);
         loadingGraphics.SetActive(true);
-        int menuInstance = SaveManager.Instance.state.playerInstance;
-        loadingInstanceNumber.text = "正在退出 #" + menuInstance;
+        loadingInstanceNumber.text = "正在退出 #" + SaveManager.Instance.state.playerInstance;
 
         while (!operation.isDone)
         {

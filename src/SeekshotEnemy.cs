@@ -158,11 +158,11 @@ public class SeekshotEnemy : MonoBehaviour
 
         // Atan2 gives the angle from +X. Subtracting 90 turns it so that local up, which the
         // thrust and the obstacle ray use, points along dir.
-        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
-        Quaternion lookPos = Quaternion.Euler(0, 0, rayAngle - 90);
+        float angle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
+        Quaternion rot = Quaternion.Euler(0, 0, angle - 90);
         // Eases the turn. With lookSpeed 8 and a 0.02 s step, each step covers 16% of the
         // remaining angle.
-        transform.rotation = Quaternion.Lerp(transform.rotation, lookPos, lookSpeed * Time.deltaTime);
+        transform.rotation = Quaternion.Lerp(transform.rotation, rot, lookSpeed * Time.deltaTime);
 
         // stunSet holds the last applied state, so the trails are toggled only when the stun
         // changes, not on every step.

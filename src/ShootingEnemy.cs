@@ -156,11 +156,11 @@ public class ShootingEnemy : MonoBehaviour
 
         // The angle is measured from +X. Subtracting 90 aims local up, which the thrust and the
         // obstacle ray use, along dir.
-        float rayAngle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
-        Quaternion lookPos = Quaternion.Euler(0, 0, rayAngle - 90);
+        float angle = (Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
+        Quaternion rot = Quaternion.Euler(0, 0, angle - 90);
         // Eases the turn. With lookSpeed 8 and a 0.02 s step, each step closes 16% of the
         // remaining angle.
-        transform.rotation = Quaternion.Lerp(transform.rotation, lookPos, lookSpeed * Time.deltaTime);
+        transform.rotation = Quaternion.Lerp(transform.rotation, rot, lookSpeed * Time.deltaTime);
 
         // stunSet holds the last applied state, so the trails change only on a stun transition.
         if (enemyControl.stunned && !stunSet)

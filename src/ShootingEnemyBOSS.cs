@@ -130,42 +130,42 @@ public class ShootingEnemyBOSS : MonoBehaviour
         stateSwitchEffect.Play();
         switchingStates = true;
 
-        int i = 0;
+        int index = 0;
 
         if(attackState == AttackState.DEFAULT)
         {
-            i = 0;
+            index = 0;
         }
         else if(attackState == AttackState.BURSTSPREAD)
         {
-            i = 1;
+            index = 1;
         }
         else if(attackState == AttackState.SNIPER)
         {
-            i = 2;
+            index = 2;
         }
         // bossStates must have at least three entries, indexed 0, 1 and 2 in the same order as
         // AttackState.
-        burstFire = bossStates[i].burstFire;
+        burstFire = bossStates[index].burstFire;
         // Burst settings are copied only for burst states, so a non-burst state keeps the previous
         // numberOfRounds and burstRate.
         if (burstFire)
         {
-            numberOfRounds = bossStates[i].numberOfRounds;
-            burstRate = bossStates[i].burstRate;
+            numberOfRounds = bossStates[index].numberOfRounds;
+            burstRate = bossStates[index].burstRate;
         }
-        moveForce = bossStates[i].moveForce;
-        maxVelocity = bossStates[i].maxVelocity;
-        fireDistance = bossStates[i].fireDistance;
-        patrolDistance = bossStates[i].patrolDistance;
-        fireRate = bossStates[i].fireRate;
-        lookSpeed = bossStates[i].lookSpeed;
-        projectile = bossStates[i].projectile;
+        moveForce = bossStates[index].moveForce;
+        maxVelocity = bossStates[index].maxVelocity;
+        fireDistance = bossStates[index].fireDistance;
+        patrolDistance = bossStates[index].patrolDistance;
+        fireRate = bossStates[index].fireRate;
+        lookSpeed = bossStates[index].lookSpeed;
+        projectile = bossStates[index].projectile;
 
-        firePoints = bossStates[i].firePoints.ToList();
+        firePoints = bossStates[index].firePoints.ToList();
         for(int j = 0; j < spriteRenderers.Length; j++)
         {
-            spriteRenderers[j].sprite = bossStates[i].newSprite;
+            spriteRenderers[j].sprite = bossStates[index].newSprite;
         }
 
         // Shooting is blocked until stateSwitchTime has passed, so the new weapon and fire points

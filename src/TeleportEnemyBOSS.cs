@@ -438,9 +438,9 @@ public class TeleportEnemyBOSS : MonoBehaviour {
     private bool CheckIfCanTeleport(Vector3 location) {
         // Any collider within 0.5 units blocks the spot, and that includes walls and other
         // enemies.
-        Collider2D[] enemyHitCheck = Physics2D.OverlapCircleAll(location, 0.5f);
+        Collider2D[] results = Physics2D.OverlapCircleAll(location, 0.5f);
 
-        if (enemyHitCheck.Length >= 1) {
+        if (results.Length >= 1) {
             return false;
         }
 

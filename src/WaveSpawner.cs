@@ -562,15 +562,14 @@ public class WaveSpawner : MonoBehaviour
 
         Transform _sp = spawnPoints[Random.Range(0, spawnPoints.Length)];
 
-        var enemy = Instantiate(_enemy, _sp.position, Quaternion.identity);
-        spawnedEnemies.Add(enemy);
+        spawnedEnemies.Add(Instantiate(_enemy, _sp.position, Quaternion.identity));
     }
 
     #endregion
 
     #region Controlled Wave Spawner
 
-    private IEnumerator SpawnControlledEnemies(int numberOfEnemies, System.Collections.Generic.List<GameObject> waveEnemies, System.Collections.Generic.List<int> enemyCounts, float tbs)
+    private IEnumerator SpawnControlledEnemies(int entryCount, System.Collections.Generic.List<GameObject> waveEnemies, System.Collections.Generic.List<int> enemyCounts, float tbs)
     {
         // Walks the spawn list in order: j counts copies of entry i, and after the last copy j
         // resets to -1 so the increment starts entry i + 1 at 0. An entry with count 0 stops the
@@ -592,12 +591,11 @@ public class WaveSpawner : MonoBehaviour
 
             Transform _sp = spawnPoints[Random.Range(0, spawnPoints.Length)];
 
-            var enemy = Instantiate(waveEnemies[i], _sp.position, Quaternion.identity);
-            spawnedEnemies.Add(enemy);
+            spawnedEnemies.Add(Instantiate(waveEnemies[i], _sp.position, Quaternion.identity));
 
             if (j == enemyCounts[i] -1)
             {
-                if(i != numberOfEnemies - 1)
+                if(i != entryCount - 1)
                 {
                     j = -1;
                     i++;
