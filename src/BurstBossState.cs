@@ -13,7 +13,7 @@ public class BurstBossState {
 	public bool burstFire;
 	public GameObject projectile;
 	/// <summary>
-	/// The two arrays are separate groups of muzzles that fire from the same projectile.
+	/// The two arrays are separate groups of muzzles that fire the same projectile.
 	/// </summary>
 	public Transform[] firstFirePoints;
 	public Transform[] secondFirePoints;

@@ -52,7 +52,7 @@ public class BurstEnemyBOSS : MonoBehaviour
 
     private GameObject player; //player's transform, be careful with this
     private bool reloading = true; //prevent firing too quickly
-    private bool startFiring; //wait till player appears before firing
+    private bool startFiring; //set by WaitToFire after 0.5 s
     private int avoidDir; //direction to avoid walls, is there a better method???
     private bool dirChosen; //has the direction been chosen?
     private int layerMask; //wall layer mask for raycasting
@@ -72,7 +72,7 @@ public class BurstEnemyBOSS : MonoBehaviour
         playerCheckLayerMask = (1 << 24) | (1 << 23) | (1 << 22) | (1 << 21) | (1 << 20) | (1 << 19) | (1 << 18) | (1 << 16) | (1 << 15) | (1 << 14) | (1 << 12) | (1 << 11) | (1 << 10) | (1 << 9);
         playerCheckLayerMask = ~playerCheckLayerMask;
         player = GameObject.Find("Player"); //find player by name
-        InvokeRepeating("FixRotation", 0f, 0.008333f); //every frame, lock rotation of graphics
+        InvokeRepeating("FixRotation", 0f, 0.008333f); //about 120 times a second, lock rotation of graphics
         InvokeRepeating("CastRays", 0f, 0.05f); //check collision ahead
         StartCoroutine(WaitToFire()); //don't fire immediately
         // The first invoke runs at time 0, so DEFAULT is applied straight away, after which the

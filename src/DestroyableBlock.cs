@@ -105,7 +105,7 @@ public class DestroyableBlock : MonoBehaviour
         readyToRespawn = true;
     }
 
-    public void TakeDamage(float damage) //when the player or an enemy takes damage, this script is called, it plays a animation and subtracts the damage
+    public void TakeDamage(float damage) //called when a shot, a laser or a blast hits the block, it plays a animation and subtracts the damage
     {
         // Damage is still applied while broken, but Update ignores it until respawn restores
         // health.

@@ -15,7 +15,7 @@ public class EnemyShield : MonoBehaviour
 
     private void Update()
     {
-        // The shield animation switches the shield's collider with the SHIELDED bool.
+        // The collider follows the shield animator's SHIELDED bool.
         GetComponent<Collider2D>().enabled = GetComponent<Animator>().GetBool("SHIELDED");
     }
 

@@ -139,7 +139,7 @@ public class ExplosiveBarrel : MonoBehaviour
         readyToRespawn = true;
     }
 
-    public void TakeDamage(float damage) //when the player or an enemy takes damage, this script is called, it plays a animation and subtracts the damage
+    public void TakeDamage(float damage) //called when a shot or a laser hits the barrel, it plays a animation and subtracts the damage
     {
         health -= damage; //takes recieved damage
         animator.Play("Explosive Barrel Hit", -1, 0f);

@@ -76,7 +76,8 @@ public class FloatingEnemyBOSS : MonoBehaviour {
         InvokeRepeating("ChooseState", 0f, stateDuration);
         UpdateState();
 
-        //delete if not in final boss
+        //if a boss already spawned in this wave, this boss is replaced
+        //by a normal enemy and destroys itself
         if (FindObjectOfType<WaveSpawner>().bossFight) {
             Instantiate(enemyToReplace, transform.position, Quaternion.identity);
             Destroy(gameObject);

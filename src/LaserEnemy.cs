@@ -71,7 +71,7 @@ public class LaserEnemy : MonoBehaviour
 
     private bool shooting = false;
 
-    private int avoidDir;                //Makes the enemies seperate from each other when moving
+    private int avoidDir;                //Side to steer to around an obstacle ahead
 
     private bool dirChosen;
 
@@ -99,7 +99,7 @@ public class LaserEnemy : MonoBehaviour
 
     void Start()
     {
-        // The number is inverted, so the layers it lists are the ones the separation and side rays
+        // The number is inverted, so the layers it lists are the ones the obstacle and side rays
         // ignore, and every other layer is hit.
         layerMask = 27344896;
         layerMask = ~layerMask;
@@ -162,7 +162,7 @@ public class LaserEnemy : MonoBehaviour
 
     void CastRays()
     {
-        //Seperate player enemies.
+        //Ray ahead for obstacles; enemies are left out of its mask.
         rayHit = Physics2D.Raycast(rayPos.position, rayPos.up, 1.25f, layerMask);
 
         if (player != null)
@@ -322,8 +322,8 @@ public class LaserEnemy : MonoBehaviour
 
                     if (rayHit1.collider.CompareTag("Player"))
                     {
-                        // Damage is applied on every physics step the beam touches the target, so
-                        // damage per second grows with the fixed timestep rate.
+                        // TakeDamage is called on every physics step the beam touches the player;
+                        // the player's immunity after each hit decides how many of them count.
                         rayHit1.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
                     }
                     else if (rayHit1.collider.CompareTag("Explosive Barrel"))
@@ -422,7 +422,7 @@ public class LaserEnemy : MonoBehaviour
                 rb.AddRelativeForce(Vector2.up * moveForce, ForceMode2D.Force);
             }
 
-            //If the enemy is close to another enemy, seperate from the other enemy
+            //If an obstacle is ahead, steer around it
             {
                 // A non-player hit ahead pushes the enemy back and sideways. avoidDir 0 goes to
                 // local right and 1 to local left.

@@ -133,7 +133,7 @@ public class LaserEnemyBOSS : MonoBehaviour
 
         // Only one instance may hold the boss flag. A later one spawns enemyToReplace and removes
         // itself. Destroy takes effect at the end of the frame, so the rest of Start still runs.
-        if (FindObjectOfType<WaveSpawner>().bossFight)//Checks to see if we're facing the wave spawner boss
+        if (FindObjectOfType<WaveSpawner>().bossFight)//Checks whether another boss already holds this wave's fight
         {
             Instantiate(enemyToReplace, transform.position, Quaternion.identity); //spawn the replacement
             Destroy(gameObject);//Self destruct
@@ -365,7 +365,7 @@ public class LaserEnemyBOSS : MonoBehaviour
 
         Vector3 lookDir = playerPos - transform.position;
 
-        //Convert the angle between X axis and 1 to angles.
+        //Angle of lookDir from the X axis, in degrees.
         float angle = Mathf.Atan2(lookDir.y, lookDir.x) * Mathf.Rad2Deg;
 
         //Adjust the 90 so that the angle is correct (take the Z axis of the sprite into account to calibrate accurately)
@@ -410,7 +410,8 @@ public class LaserEnemyBOSS : MonoBehaviour
 
                 if (rayHit1.collider.CompareTag("Player"))
                 {
-                    // Damage is applied every physics step the beam touches, not once per shot.
+                    // TakeDamage is called every physics step the beam touches; the player's
+                    // immunity after each hit decides how many of them count.
                     rayHit1.collider.GetComponentInParent<PlayerController>().TakeDamage(enemyControl.bulletDamage);
                 }
                 else if (rayHit1.collider.CompareTag("Explosive Barrel"))

@@ -120,7 +120,7 @@ public class MainMenuControl : MonoBehaviour
             musicAudio.audioMixer.SetFloat("MUSICVOLUME", -80f);
         }
 
-        // The canvas and animator lookups must run before UpdateLevelXp and before any menu button
+        // The canvas and animator lookups must run before SettingsToggle and before any menu button
         // is used.
         mainMenuC = mainMenu.GetComponent<Canvas>();
         mainMenuGR = mainMenu.GetComponent<GraphicRaycaster>();

@@ -120,7 +120,7 @@ public class PauseMenu : MonoBehaviour
         // The score is saved before health is set to 0, so the saved score is never affected by
         // the death that follows.
         FindObjectOfType<GameOverMenu>().SaveScore();
-        if (!abilityManager.abilityActive) // If using an ability, don't reinclude the time, because it gets included at the end of the ability coroutine
+        if (!abilityManager.abilityActive) // While an ability is active, ForceStopAbility below puts the time back instead
         {
             gameManager.ToggleTime();
         }
@@ -147,7 +147,7 @@ public class PauseMenu : MonoBehaviour
             sfxAudio.audioMixer.SetFloat("SFXVOLUME", 20);
         }
 
-        if (!abilityManager.abilityActive) // If using an ability, don't reinclude the time, because it gets included at the end of the ability coroutine
+        if (!abilityManager.abilityActive) // While an ability is active, ForceStopAbility below puts the time back instead
         {
             gameManager.ToggleTime();
         }

@@ -245,7 +245,7 @@ public class PlayerController : MonoBehaviour
 
     void FixedUpdate()
     {
-        //turn on the collider that keeps the player off the planet while spawning waves
+        //turn on the collider that keeps the player off the planet while the next wave counts down
         if (waveSpawner.state == WaveSpawner.SpawnState.COUNTING)
         {
             betweenWavesCollider.SetActive(true);

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Damage scaling, launch force and the stun roll are all settled once in Start.
+/// Damage scaling, launch force and the stun roll of solid and explosive hits are settled once in
+/// Start; each trigger hit on an enemy rolls its own stun.
 /// </summary>
 public class PlayerProjectile : MonoBehaviour
 {
@@ -208,8 +209,8 @@ public class PlayerProjectile : MonoBehaviour
             collider.GetComponent<DestroyableBlock>().TakeDamage(damage);
         }
 
-        // Any non-enemy trigger turns the solid collider back on, so a piercing shot becomes solid
-        // after touching scenery or a barrel.
+        // Any trigger other than an enemy or its shield turns the solid collider back on, so a
+        // piercing shot becomes solid after touching scenery or a barrel.
         if (!collider.CompareTag("Enemy"))
         {
             normalCollider.enabled = true;

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Audio;
 
 /// <summary>
-/// Fades a black overlay in on scene start and out before loading, dropping master volume with it,
+/// Fades a black overlay out on scene start and in before loading, dropping master volume with it,
 /// then shows a loading bar while the next scene loads.
 /// </summary>
 public class SceneFader : MonoBehaviour

@@ -245,7 +245,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
         }
 
 
-        //if the lineOfSight boolean is true and the enemy is close, the enemy will slow down near the player for balance
+        //if the lineOfSight boolean is true and the enemy is close, the enemy backs away from the player for balance
         if (difference.magnitude <= patrolDistance && lineOfSight)
         {
             // Near a visible player the force points backward at a third of moveForce, so the boss
@@ -382,7 +382,7 @@ public class SeekshotEnemyBOSS : MonoBehaviour
         }
     }
 
-    //coroutine to choose the best avoidance path
+    //keeps the chosen avoiding direction for a while before choosing again
     IEnumerator CheckIfDirWorks()
     {
         dirChosen = true;
