@@ -26,16 +26,6 @@ namespace UnityEngine
             return parameters.TryGetValue(name, out object v) && v is bool b && b;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        }
-
         public void SetTrigger(string name)
         {
             parameters[name] = true;

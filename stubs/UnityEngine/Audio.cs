@@ -16,11 +16,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
 
-        public bool isPlaying => loop ? !double.IsNegativeInfinity(playingUntil) : Time.unscaledTimeValue < playingUntil;
+        public bool isPlaying => Time.unscaledTimeValue < playingUntil;
 
         public void Play()
         {

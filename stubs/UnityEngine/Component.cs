@@ -1,7 +1,5 @@
 // Stand-in for Unity's Component and Behaviour: a part attached to a GameObject; a Behaviour can be
 // switched off with enabled.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -33,11 +31,6 @@ namespace UnityEngine
             return go.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return go.GetComponents<T>();
@@ -48,29 +41,14 @@ namespace UnityEngine
             return go.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return go.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return go.GetComponentsInChildren<T>();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return go.GetComponentsInChildren<T>(includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return go.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            go.SendMessage(methodName, value, options);
         }
     }
 
@@ -90,7 +68,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && go.activeInHierarchy;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystems: the pointer and drag handler interfaces and the event data they
+// Stand-in for Unity's EventSystems: the drag and drop handler interfaces and the event data they
 // receive. Nothing sends the events but the host's caller.
 namespace UnityEngine.EventSystems
 {
@@ -9,7 +9,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 position { get; set; }
-        public GameObject pointerDrag { get; set; }
 
         public PointerEventData(EventSystem eventSystem)
         {
@@ -34,20 +33,5 @@ namespace UnityEngine.EventSystems
     public interface IDropHandler
     {
         void OnDrop(PointerEventData eventData);
-    }
-
-    public interface IPointerDownHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 }

@@ -196,7 +196,7 @@ namespace UnityEngine
 
         internal static int SceneCount => scenes.Count;
 
-        internal static Scene ActiveScene => activeScene < 0 ? new Scene(null, -1) : new Scene(scenes[activeScene].name, activeScene);
+        internal static Scene ActiveScene => activeScene < 0 ? new Scene(null) : new Scene(scenes[activeScene].name);
 
         internal static int SceneIndex(string name)
         {

@@ -126,15 +126,11 @@ namespace UnityEngine
 
         /// <summary>The other collider of the contact.</summary>
         public Collider2D collider { get; }
-        public Rigidbody2D rigidbody { get; }
-        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
         public ContactPoint2D[] contacts => new[] { new ContactPoint2D(point) };
 
-        internal Collision2D(Collider2D collider, Rigidbody2D rigidbody, Vector2 point)
+        internal Collision2D(Collider2D collider, Vector2 point)
         {
             this.collider = collider;
-            this.rigidbody = rigidbody;
             this.point = point;
         }
     }

@@ -222,8 +222,8 @@ namespace UnityEngine
             Closest(ref shapeB, shapeA.x, shapeA.y, out float bx, out float by);
             Closest(ref shapeA, bx, by, out float ax, out float ay);
             Vector2 point = new Vector2((ax + bx) / 2f, (ay + by) / 2f);
-            Send(a, bodyA, "OnCollisionEnter2D", new Collision2D(b, bodyB, point));
-            Send(b, bodyB, "OnCollisionEnter2D", new Collision2D(a, bodyA, point));
+            Send(a, bodyA, "OnCollisionEnter2D", new Collision2D(b, point));
+            Send(b, bodyB, "OnCollisionEnter2D", new Collision2D(a, point));
         }
 
         // The message goes to the collider's object and, when the body is on another object, to the body's.

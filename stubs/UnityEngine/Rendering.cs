@@ -39,7 +39,6 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 
     public class Material : Object

@@ -5,12 +5,10 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; }
-        public int buildIndex { get; }
 
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
     }
 
@@ -29,20 +27,10 @@ namespace UnityEngine.SceneManagement
             Host.LoadScene(Host.SceneIndex(sceneName));
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            Host.LoadScene(sceneBuildIndex);
-        }
-
         // Reaches 0.9 at the end of this frame and loads at the end of the next.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             return Host.LoadSceneAsync(Host.SceneIndex(sceneName));
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return Host.LoadSceneAsync(sceneBuildIndex);
         }
     }
 }

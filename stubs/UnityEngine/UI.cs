@@ -1,7 +1,6 @@
 // Stand-in for Unity's UI (uGUI): Canvas, CanvasGroup and the UI components keep their state and draw
 // nothing. A Button's onClick and a Toggle's onValueChanged call their listeners.
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -55,38 +54,11 @@ namespace UnityEngine.UI
             get => targetImage != null ? targetImage : GetComponent<Image>();
             set => targetImage = value;
         }
-
-        // Interactable, on an active object, and every CanvasGroup above lets it be used.
-        public bool IsInteractable()
-        {
-            if (!interactable || !isActiveAndEnabled)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && !group.interactable)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        // A click, as the event system sends it: only an interactable button calls its listeners.
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsInteractable())
-            {
-                onClick.Invoke();
-            }
-        }
 
         public class ButtonClickedEvent : UnityEvent
         {
@@ -120,10 +92,6 @@ namespace UnityEngine.UI
     public class Shadow : Behaviour
     {
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-    }
-
-    public class Outline : Shadow
-    {
     }
 
     public class GraphicRaycaster : Behaviour
